@@ -1,5 +1,6 @@
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
+using System.IO;
 
 namespace DownImg
 {
@@ -127,8 +128,8 @@ namespace DownImg
             Lazop.Api.LazopRequest request = new Lazop.Api.LazopRequest();
             request.SetApiName("/product/create");
             request.AddApiParameter("payload", productxml);
-            // Only product creation is signed with the session's access token; the other calls
-            // send none.
+            // Only product creation and image upload are signed with the session's access token;
+            // the other calls send none.
             Lazop.Api.LazopResponse response = client.Execute(request, UserSession.access_token);
             string result = response.Body;
 
@@ -147,6 +148,29 @@ namespace DownImg
             }
         }
 
+        /// <summary>
+        /// Uploads one local picture and returns its address; on any failure the local path comes back.
+        /// </summary>
+        public static string LazadaShangchuantu(string imgPath)
+        {
+            try
+            {
+                Lazop.Api.ILazopClient client = new Lazop.Api.LazopClient(AppConfigConst.GetAPIUrl, AppKey, AppSecret);
+                Lazop.Api.LazopRequest request = new Lazop.Api.LazopRequest();
+                request.SetApiName("/image/upload");
+                request.AddFileParameter("image", File.ReadAllBytes(imgPath));
+                JObject result = (JObject)JsonConvert.DeserializeObject(client.Execute(request, UserSession.access_token).Body);
+                if (result["code"].ToString() == "0")
+                {
+                    return result["data"]["image"]["url"].ToString();
+                }
+                return imgPath;
+            }
+            catch
+            {
+                return imgPath;
+            }
+        }
 
     }
 }

@@ -1,10 +1,7 @@
-using ImageEditorUserControl;
-using LazopSdk;
-using LazopSdk.Utils;
+using ImageEditorEx.ImgEditorControl;
 using Microsoft.Win32;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using Smith.WPF.HtmlEditor;
 using System;
 using System.Collections.Generic;
 using System.Data;

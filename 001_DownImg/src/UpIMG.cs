@@ -1,6 +1,4 @@
-using CsExcelTocs;
 using HtmlAgilityPack;
-using LazopSdk.then;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -146,7 +146,7 @@ namespace DownImg
         /// <param name="_dr"></param>
         void createOneProductX(object _dr)
         {
-            int imore = ProductPublisher.CreateProductByRow((DataRow)_dr);
+            int imore = LazadaProductPublisher.PublishProduct((DataRow)_dr);
 
             // Any result other than 1 counts as a failure. The counter is shared across
             // concurrently running publish threads.

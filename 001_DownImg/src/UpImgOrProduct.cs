@@ -1,6 +1,4 @@
 using Lazop.Api;
-using Lazop.Api.Internal.Mapping;
-using LazopSdk;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;

@@ -7,7 +7,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Threading;
 using System.Windows.Forms;
-using Hishop.TransferManager;
 namespace DownImg
 {
     /// <summary>
@@ -358,7 +357,7 @@ namespace DownImg
                     // The time stamp plus a random code gives each probe upload a distinct name.
                     string showName = System.DateTime.Now.ToString("MMddhhmmss") + ConvertImage.CreateRandomCode() + ".jpg";
 
-                    string dspay = UpIMG.upImgToFlickr(burdaryPath, showName);
+                    string dspay = UpIMG.upImgToFlickr(burdaryPath, showName, null, null);
 
                     // A probe upload that returns an http link means the stored token still works.
                     // Anything else is treated as expired and starts re-authorisation.
@@ -641,7 +640,7 @@ namespace DownImg
 
                     string showName = System.DateTime.Now.ToString("MMddhhmmss") + ConvertImage.CreateRandomCode() + ".jpg";
 
-                    string dspay = UpIMG.upImgToFlickr(burdaryPath, showName);
+                    string dspay = UpIMG.upImgToFlickr(burdaryPath, showName, null, null);
 
                     if (dspay.StartsWith("http"))
                     {

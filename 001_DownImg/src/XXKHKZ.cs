@@ -16,7 +16,6 @@ using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Collections.Generic;
 using System.Linq;
-using System.Web.Security;
 using System.IO.Compression;
 using System.Security.Cryptography;
 using System.Windows;

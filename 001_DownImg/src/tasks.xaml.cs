@@ -13,7 +13,6 @@ using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using LazopSdk;
 using Newtonsoft.Json;
 
 using System.IO;
@@ -767,7 +766,7 @@ namespace DownImg
 
         private void createOneProductX(object _dr)
         {
-            LazadaPublisher.createOneProduct((DataRow)_dr);
+            LazadaProductPublisher.PublishProduct((DataRow)_dr);
         }
 
         private void Pop_tagmod_Opened(object sender, EventArgs e)
