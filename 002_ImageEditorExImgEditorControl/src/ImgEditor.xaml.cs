@@ -1154,7 +1154,7 @@ namespace ImageEditorEx.ImgEditorControl
             }
             System.Windows.Forms.OpenFileDialog Explorefile = new System.Windows.Forms.OpenFileDialog();
             Explorefile.RestoreDirectory = true;
-            Explorefile.InitialDirectory = Startupdirx + @"Logo";
+            Explorefile.InitialDirectory = Startupdirx + "\\Logo";
             Explorefile.Filter = "Png files (*.png)|*.png";
             if (Explorefile.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
