@@ -1,9 +1,0 @@
-using Xunit;
-namespace DownImg.Tests
-{
-    public class Probe
-    {
-        [Fact]
-        public void Loads() { Assert.Equal("", DownImg.AppConfigConst.GetAppCountry ?? ""); }
-    }
-}
