@@ -43,6 +43,30 @@ namespace DownImg
 
         }
 
+        /// <summary>
+        /// Same fixed auth endpoint as GetAccess_token; gives a new access_token and refresh_token.
+        /// </summary>
+        public static JObject RefreshAccess_token(string refreshToken)
+        {
+            Lazop.Api.LazopClient client = new Lazop.Api.LazopClient("https://auth.lazada.com/rest", AppKey, AppSecret);
+            Lazop.Api.LazopRequest request = new Lazop.Api.LazopRequest("/auth/token/refresh");
+            request.AddApiParameter("refresh_token", refreshToken);
+            Lazop.Api.LazopResponse response = client.Execute(request);
+            string result = response.Body;
+            if (string.IsNullOrEmpty(result))
+            {
+                return null;
+            }
+            try
+            {
+                return (JObject)JsonConvert.DeserializeObject(result);
+            }
+            catch
+            {
+                return null;
+            }
+        }
+
         public static JObject GetBrands(string Offset)
         {
             Lazop.Api.ILazopClient client = new Lazop.Api.LazopClient(AppConfigConst.GetAPIUrl, AppKey, AppSecret);

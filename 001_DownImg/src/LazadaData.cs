@@ -181,7 +181,7 @@ namespace DownImg
             {
                 try
                 {
-                    JObject _re = UserSession.GetCategoryTree();
+                    JObject _re = LazadaAPI.GetCategory();
                     if (_re != null)
                     {
                         if (_re["data"] != null)

@@ -67,7 +67,7 @@ namespace DownImg
             {
                 // Any failure to launch the browser or handler is ignored and the window carries
                 // on as before.
-                System.Diagnostics.Process.Start(AppConfigConst.GetUserManage);
+                System.Diagnostics.Process.Start(new ProcessStartInfo(AppConfigConst.GetUserManage) { UseShellExecute = true });
             }
             catch { }
         }
@@ -76,7 +76,7 @@ namespace DownImg
         {
             try
             {
-                System.Diagnostics.Process.Start("http://203.0.113.10/"); 
+                System.Diagnostics.Process.Start(new ProcessStartInfo("http://203.0.113.10/") { UseShellExecute = true }); 
             }
             catch { }
         }
@@ -197,7 +197,7 @@ namespace DownImg
         }
 
         //保存用户的oss信息
-        private void Save_myOSSSetting(string[] kv)
+        internal static bool Save_myOSSSetting(string[] kv)
         {
             if (kv != null)
             {
@@ -226,9 +226,11 @@ namespace DownImg
                     sw.Flush();
                     sw.Close();
                     fs1.Close();
+                    return true;
                 }
                 catch { }
             }
+            return false;
         }
 
         //自定义oss选中
@@ -246,7 +248,7 @@ namespace DownImg
         {
             try
             {
-                System.Diagnostics.Process.Start(MainWindow.domeUrl + "instructiondoc.aspx?spread=A10");
+                System.Diagnostics.Process.Start(new ProcessStartInfo(MainWindow.domeUrl + "instructiondoc.aspx?spread=A10") { UseShellExecute = true });
             }
             catch { }
         }
@@ -256,7 +258,7 @@ namespace DownImg
         {
             try
             {
-                System.Diagnostics.Process.Start(XUNpsB.YQIsUYjdCs());
+                System.Diagnostics.Process.Start(new ProcessStartInfo(XUNpsB.YQIsUYjdCs()) { UseShellExecute = true });
             }
             catch { }
         }
