@@ -11,11 +11,7 @@ namespace DownImg
     /// </summary>
     public class LadazaSysSkuSelector : Control
     {
-        /// <summary>
-        /// The registered name starts with a space, so it differs from the CLR property name
-        /// "LsNameContent".
-        /// </summary>
-        public static readonly DependencyProperty LsNameContentProperty = DependencyProperty.Register(" LsNameContent", typeof(string), typeof(LadazaSysSkuSelector));
+        public static readonly DependencyProperty LsNameContentProperty = DependencyProperty.Register("LsNameContent", typeof(string), typeof(LadazaSysSkuSelector));
         public string LsNameContent
         {
             get { return (string)GetValue(LsNameContentProperty); }

@@ -118,7 +118,7 @@ namespace DownImg
                 JToken _one = Lcategory[i];
                 try
                 {
-                    createCategoryQueryList(_one, _one["name"].ToString());
+                    createCategoryQueryList(_one, "");
                 }
                 catch
                 { 
@@ -157,7 +157,7 @@ namespace DownImg
                         string cnameOne = _oneNode["name"].ToString();
                         // LeafName is lower-cased for searching, while LeafPath keeps the original
                         // case for display.
-                        list.Add(new LeafNode() { LeafId = _oneNode["category_id"].ToString(), LeafName = cnameOne.ToLower(), LeafPath = _parentPath + " >> " + cnameOne });
+                        list.Add(new LeafNode() { LeafId = _oneNode["category_id"].ToString(), LeafName = cnameOne.ToLower(), LeafPath = _parentPath + " >> " + cnameOne, LeafChineseName = _oneNode["chinesename"] == null ? "" : _oneNode["chinesename"].ToString() });
                     }
                 }
             }

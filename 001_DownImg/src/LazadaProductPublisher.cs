@@ -198,7 +198,7 @@ namespace DownImg
 				}
 				catch
 				{
-					messages.Append("包裹重量错误 r\n");
+					messages.Append("包裹重量错误\r\n");
 					hasError = true;
 				}
 			}
@@ -643,7 +643,11 @@ namespace DownImg
 			LazadaProductPublisher.SendProductRecord(a, true);
 		}
 
-		public static void SendProductRecord(object state, bool includeMainData)
+		/// <summary>
+		/// Returns the reply text, or null when nothing was sent or the send failed. A reply without
+		/// "RecordSucceed" schedules resends only when resendLater is true.
+		/// </summary>
+		public static string SendProductRecord(object state, bool includeMainData, bool resendLater = true)
 		{
 			try
 			{
@@ -663,7 +667,7 @@ namespace DownImg
 					JObject mainData = DBoprations.DataRowToJson(dataRow, new List<string>());
 					if (mainData == null)
 					{
-						return;
+						return null;
 					}
 					record["MainData"] = HttpUtility.UrlEncode(JsonConvert.SerializeObject(mainData), Encoding.UTF8);
 				}
@@ -692,13 +696,15 @@ namespace DownImg
 				response.Close();
 				// Only a reply containing "RecordSucceed" counts as delivered. Anything else
 				// schedules resends on this same background thread.
-				if (!responseText.Contains("RecordSucceed"))
+				if (resendLater && !responseText.Contains("RecordSucceed"))
 				{
 					LazadaProductPublisher.ResendRecordLater(dataRow["number"].ToString());
 				}
+				return responseText;
 			}
 			catch
 			{
+				return null;
 			}
 		}
 

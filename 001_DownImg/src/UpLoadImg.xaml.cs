@@ -426,6 +426,7 @@ namespace DownImg
             try
             {
                 UpIMG ii = new UpIMG((System.Data.DataRow)_cDR, imgSpaceTyple);
+                ii.startOneDRupimg();
             }
             catch
             {
