@@ -1408,7 +1408,7 @@ namespace DownImg
         /// Capitalises each word and joins them without spaces. Example: "light blue" becomes
         /// "LightBlue".
         /// </summary>
-        private string upperFirstWords(string ds1)
+        internal static string upperFirstWords(string ds1)
         {
             string tt1 = "";
             string[] tt0 = ds1.Split(' ');
