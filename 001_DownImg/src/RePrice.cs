@@ -16,6 +16,8 @@ namespace DownImg
     public partial class RePrice : Window
     {
         private List<System.Data.DataRow> rePriceDRL = new List<System.Data.DataRow>();
+        //替换后重新计算价格
+        private bool reCalc = false;
         public RePrice()
         {
             InitializeComponent();
@@ -36,6 +38,7 @@ namespace DownImg
             if (rePriceDRL.Count < 1) return;
             button1.IsEnabled = false;
             reLoadData.defaultweight = numericUpDown6.Value;
+            reCalc = radioButton2.IsChecked == true;
             Thread th = new Thread(rePriceDo); th.IsBackground = true; th.Start(rePriceDRL);
         }
 
@@ -75,6 +78,7 @@ namespace DownImg
                         _ErrorDRL[i]["poriglink"] = sss[2];
                         _ErrorDRL[i]["PZUPC"] = XXTEA2.Encrypt(sss[1], MainWindow.lgUserName + sss[0]);
                         _ErrorDRL[i]["pstate"] = "已替换源链接";
+                        if (reCalc) StartNewTask.reCalcRowPrice(_ErrorDRL[i], reLoadData.defaultweight);
                         DBoprations.saveRowToDBprolist(_ErrorDRL[i]);
                     }
                 }

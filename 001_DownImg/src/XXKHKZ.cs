@@ -892,7 +892,7 @@ namespace DownImg
         {
             DownAContentImg sampo11 = (DownAContentImg)threadNo11;
 
-            MyWebClient myWebClient = new MyWebClient();
+            WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
@@ -1018,7 +1018,7 @@ namespace DownImg
             {
                 StartNewTask.waitDownImgCount -= 1;
             }
-            MyWebClient myWebClient = new MyWebClient();
+            WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
@@ -1148,7 +1148,7 @@ namespace DownImg
             {
                 StartNewTask.waitDownImgCount -= 1;
             }
-            MyWebClient myWebClient = new MyWebClient();
+            WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
@@ -1225,7 +1225,7 @@ namespace DownImg
                 endno = rContentImgUrls.Count;
                 StartNewTask.waitDownImgCount -= 1;
             }
-            MyWebClient myWebClient = new MyWebClient();
+            WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             for (int i = startno; i < endno; i++)
             {

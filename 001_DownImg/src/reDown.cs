@@ -79,7 +79,7 @@ namespace DownImg
             {
                 // The item only carries the group number to the thread. The URL and path in it are
                 // not used by desdownAimg, which reads urlAndNames itself.
-                aimg item = new aimg(urlAndNames[g * fenzhou, 1], savePath + "\\" + urlAndNames[g * fenzhou, 0] + ".jpg", g);
+                DownAContentImg item = new DownAContentImg(urlAndNames[g * fenzhou, 1], savePath + "\\" + urlAndNames[g * fenzhou, 0] + ".jpg", g);
                 threads[g] = new Thread(desdownAimg);
                 threads[g].IsBackground = true;
                 threads[g].Start(item);
@@ -91,20 +91,18 @@ namespace DownImg
 
         public void desdownAimg(object data)
         {
-            aimg item = (aimg)data;
-            // Each group works on [imgId*3, imgId*3+3), cut off at the end of the array.
-            int start = item.imgId * fenzhou;
+            DownAContentImg item = (DownAContentImg)data;
+            // Each group works on [index*3, index*3+3), cut off at the end of the array.
+            int start = item.index * fenzhou;
             int end = start + fenzhou;
             if (end > urlAndNames.GetLength(0)) end = urlAndNames.GetLength(0);
             // Start times are staggered by half a second per group, so group 2 waits 1000 ms
             // before its first request.
-            Thread.Sleep(500 * item.imgId);
+            Thread.Sleep(500 * item.index);
             WebClientWithOutTime wc = initedWC();
             for (int f = start; f < end; f++)
             {
-                // This path has no separator and no ".jpg", unlike target below, so it names a
-                // different file than the one being downloaded.
-                string checkFile = savePath + urlAndNames[f, 0];
+                string checkFile = savePath + "\\" + urlAndNames[f, 0] + ".jpg";
                 if (File.Exists(checkFile))
                 {
                     try
@@ -118,14 +116,13 @@ namespace DownImg
                 }
                 if (!File.Exists(checkFile))
                 {
-                    string target = savePath + "\\" + urlAndNames[f, 0] + ".jpg";
                     // Each image gets up to three attempts. Only a successful download increments
                     // dimgs[1]. Several threads write to it without a lock.
                     for (int tryNo = 0; tryNo < 3; tryNo++)
                     {
                         try
                         {
-                            wc.DownloadFile(urlAndNames[f, 1], target);
+                            wc.DownloadFile(urlAndNames[f, 1], checkFile);
                             dimgs[1] += 1;
                             break;
                         }
