@@ -25,6 +25,7 @@ namespace DownImg.Tests
                 string payload = System.Uri.UnescapeDataString(lz.LastBody.Replace('+', ' '));
                 Assert.Contains("<SellerSku>UID" + row["number"] + "-LightBlue-Blue-S</SellerSku>", payload);
                 Assert.Contains("<package_weight>0.500</package_weight>", payload);
+                Assert.Contains("<std_search_keywords>[\"dress\",\"summer\"]</std_search_keywords>", payload);
                 DataRow back = LoadRow(row["number"].ToString());
                 Assert.Equal("2", back["pstatetype"].ToString());
                 Assert.Contains("Price is invalid", back["pcancsv"].ToString());
