@@ -146,7 +146,7 @@ namespace DownImg
                         {
                             cDRW["pupedimg"] = "[0/0]";
                             if (cDRW["pnewimgsurl"] != null) Thread.Sleep(2500);
-                            cDRW["pcancsv"] = "重下图片完毕";
+                            cDRW["pstate"] = "重下图片完毕";
                             DBoprations.saveStateToDBprolist(cDRW);
                             // For rows not from WISH, the folder is cut and resized only when the
                             // "原图CI" subfolder is absent, so a folder that was already processed

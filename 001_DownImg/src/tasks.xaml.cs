@@ -141,6 +141,7 @@ namespace DownImg
                 }
             }
             Thread.Sleep(4000);
+            deleteUnuseMiniImg();
         }
         private void deleteUnuseMiniImg()
         {
