@@ -539,6 +539,8 @@ namespace DownImg
                         {
                             using (ExcelPackage threadP = new ExcelPackage(new FileInfo(InXlsPath)))
                             {
+                                // EPPlus 4 on .NET Core counts sheets from 0 unless told otherwise.
+                                threadP.Compatibility.IsWorksheets1Based = true;
                                 ExcelWorksheet worksheet = threadP.Workbook.Worksheets[1]; //第一个sheet
                                 // Only sheets whose fourth header cell is "产品数据" (the export data
                                 // sheet) are accepted; a null cell throws and lands in the outer

@@ -322,7 +322,7 @@ namespace DownImg
                         string frob = xmlFrob.SelectSingleNode("/rsp/frob/text()").Value;
                         FlickrAuth.AuthFrob = frob;
                         string guideURL = fa.AuthGetTokenURL(frob);
-                        System.Diagnostics.Process.Start(guideURL);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(guideURL) { UseShellExecute = true });
 
                         // The message box blocks this worker thread until the user answers.
                         // Choosing No returns without any status message.
@@ -381,7 +381,7 @@ namespace DownImg
 
                             string guideURL = fa.AuthGetTokenURL(frob);
 
-                            System.Diagnostics.Process.Start(guideURL);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(guideURL) { UseShellExecute = true });
 
                             if (System.Windows.MessageBox.Show("网页授权后点确定", "网页授权", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
                             {
@@ -611,7 +611,7 @@ namespace DownImg
                         string frob = xmlFrob.SelectSingleNode("/rsp/frob/text()").Value;
                         FlickrAuth.AuthFrob = frob;
                         string guideURL = fa.AuthGetTokenURL(frob);
-                        System.Diagnostics.Process.Start(guideURL);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(guideURL) { UseShellExecute = true });
 
                         if (System.Windows.MessageBox.Show("网页授权后点确定", "网页授权", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
                         {
@@ -664,7 +664,7 @@ namespace DownImg
 
                             string guideURL = fa.AuthGetTokenURL(frob);
 
-                            System.Diagnostics.Process.Start(guideURL);
+                            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(guideURL) { UseShellExecute = true });
 
                             if (System.Windows.MessageBox.Show("网页授权后点确定", "网页授权", MessageBoxButton.YesNo, MessageBoxImage.Asterisk) == MessageBoxResult.Yes)
                             {

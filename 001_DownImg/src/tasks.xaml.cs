@@ -141,7 +141,6 @@ namespace DownImg
                 }
             }
             Thread.Sleep(4000);
-            deleteUnuseMiniImg();
         }
         private void deleteUnuseMiniImg()
         {
@@ -384,7 +383,7 @@ namespace DownImg
             {
                 try
                 {
-                    System.Diagnostics.Process.Start(pcnm);
+                    System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(pcnm) { UseShellExecute = true });
                 }
                 catch { }
             }
@@ -395,7 +394,7 @@ namespace DownImg
                 {
                     try
                     {
-                        System.Diagnostics.Process.Start(tmpUrl);
+                        System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(tmpUrl) { UseShellExecute = true });
                     }
                     catch { }
                 }

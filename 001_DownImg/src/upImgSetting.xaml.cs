@@ -76,7 +76,7 @@ namespace DownImg
             jAeKeys["albumid"] = "";
 
             string authurl = aeAuth.AEgetAuthLink(jAeKeys);
-            System.Diagnostics.Process.Start(authurl);
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(authurl) { UseShellExecute = true });
             // The code box can only be confirmed after the authorization page has been opened.
             this.button2.IsEnabled = true;
         }

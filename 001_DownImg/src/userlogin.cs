@@ -388,7 +388,7 @@ namespace DownImg
         {
             try
             {
-                System.Diagnostics.Process.Start(MainWindow.domeUrl91 + "download1");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(MainWindow.domeUrl91 + "download1") { UseShellExecute = true });
             }
             catch{}
         }
@@ -465,7 +465,7 @@ namespace DownImg
         {
             try
             {
-                System.Diagnostics.Process.Start(MainWindow.domeUrl91rj + "loginUp.aspx");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(MainWindow.domeUrl91rj + "loginUp.aspx") { UseShellExecute = true });
             }
             catch { }
         }
@@ -590,7 +590,7 @@ namespace DownImg
             e.Handled = true;
             try
             {
-                System.Diagnostics.Process.Start(MainWindow.domeUrl + "contract.aspx");
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(MainWindow.domeUrl + "contract.aspx") { UseShellExecute = true });
             }
             catch { }
         }
