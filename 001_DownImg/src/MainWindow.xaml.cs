@@ -46,6 +46,8 @@ namespace DownImg
             // tasks binds to Application.Current.MainWindow, so this window must be it first.
             Application.Current.MainWindow = this;
             AddHandler(NameChangedEvent, new RoutedEventHandler(MainWindow_NameChanged));
+            // the user's own OSS space saved in 设置 (空间B of 图片上传)
+            XWFSHY.nLaWYYjE3i();
             Ctasks = new tasks(this);
             Row2.Content = Ctasks;
         }
@@ -78,6 +80,7 @@ namespace DownImg
             }
             ImgEditor editor = new ImgEditor();
             editor.Startupdirx = startupdirx;
+            editor.LoadLogeImg();
             editor.LoadImage(imgPath);
             Window w = new Window { Title = "编辑图片 " + imgPath, Content = editor, Width = 1000, Height = 700, Owner = this, ShowInTaskbar = false, WindowStartupLocation = WindowStartupLocation.CenterOwner };
             editor.EditImgOk += (s, a) =>

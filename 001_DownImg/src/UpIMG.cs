@@ -658,9 +658,9 @@ namespace DownImg
 
         public static string upImgToAliyun(string _imgPath, string _imgNetName, string _uname)
         {
-            var client = new Aliyun.OSS.OssClient("https://" + MainWindow.endpoint, MainWindow.someKeys["OSSkey"].ToString(), MainWindow.someKeys["OSSsecret"].ToString());
             try
             {
+                var client = new Aliyun.OSS.OssClient("https://" + MainWindow.endpoint, MainWindow.someKeys["OSSkey"].ToString(), MainWindow.someKeys["OSSsecret"].ToString());
                 using (var fs = File.Open(_imgPath, FileMode.Open))
                 {
                     var metadata = new Aliyun.OSS.ObjectMetadata();
