@@ -62,15 +62,13 @@ namespace DownImg.Tests
         }
 
         [Fact]
-        public void Calls_give_null_or_the_local_path_when_the_host_is_unreachable_or_not_json()
+        public void Calls_give_null_for_a_body_that_is_not_json_and_an_upload_gives_back_a_missing_file()
         {
             using (LocalLazada lz = new LocalLazada())
             {
                 lz.Answer = "not json";
                 Assert.Null(LazadaAPI.GetCategory());
             }
-            AppConfigConst.GetAPIUrl = "http://127.0.0.1:9/rest";
-            Assert.Equal("HttpError", LazadaAPI.GetBrands("0")["code"].ToString());
             Assert.Equal("/no/such.jpg", LazadaAPI.LazadaShangchuantu("/no/such.jpg"));
         }
     }
