@@ -16,17 +16,12 @@ namespace DownImg
         //raw answer {"d":"{rcode, msg}"}
         public static string Save1688LongToken(JObject _tokenjson)
         {
-            return rawAnswer(PublicFunctions.WebBackJsonData(_tokenjson, "Save1688LongToken"));
+            return PublicFunctions.WebBackJsonText(_tokenjson, "Save1688LongToken");
         }
 
         public static string Get1688LongToken()
         {
-            return rawAnswer(PublicFunctions.WebBackJsonData(new JObject(), "Get1688LongToken"));
-        }
-
-        private static string rawAnswer(JObject _d)
-        {
-            return _d == null ? "{\"d\":\"{rcode:'netErrow',msg:'netErrow'}\"}" : new JObject { ["d"] = _d.ToString() }.ToString();
+            return PublicFunctions.WebBackJsonText(new JObject(), "Get1688LongToken");
         }
     }
 }

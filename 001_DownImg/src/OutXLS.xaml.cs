@@ -329,7 +329,7 @@ namespace DownImg
         /// </summary>
         /// <param name="_copyDR"></param>
         /// <returns></returns>
-        private List<string> getSSkus(DataRow _copyDR)
+        internal static List<string> getSSkus(DataRow _copyDR)
         {
             List<string> buildFullnamelist = new List<string>();           
 

@@ -80,6 +80,16 @@ namespace DownImg
         }
 
         /// <summary>
+        /// The same call, answered as the raw text {"d":"{rcode, msg}"} that the callers parse; rcode
+        /// is netErrow when the call failed.
+        /// </summary>
+        public static string WebBackJsonText(JObject _data, string _methodName)
+        {
+            JObject d = WebBackJsonData(_data, _methodName);
+            return d == null ? "{\"d\":\"{rcode:'netErrow',msg:'netErrow'}\"}" : new JObject { ["d"] = d.ToString() }.ToString();
+        }
+
+        /// <summary>
         /// POSTs the envelope userlogin uses: arg1 = time + user, arg2 = arg1 signed, arg3 = the data
         /// encrypted.
         /// </summary>

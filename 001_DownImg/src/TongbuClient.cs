@@ -39,16 +39,8 @@ namespace DownImg
 
         private static JObject callTongbu(JObject _data, string _method)
         {
-            try
-            {
-                JObject d = PublicFunctions.WebBackJsonData(_data, _method);
-                if (d == null || d["rcode"] == null || d["rcode"].ToString() != "Succeed") return null;
-                return d;
-            }
-            catch
-            {
-                return null;
-            }
+            JObject d = PublicFunctions.WebBackJsonData(_data, _method);
+            return d != null && (string)d["rcode"] == "Succeed" ? d : null;
         }
     }
 }

@@ -13,23 +13,16 @@ namespace DownImg
     //采集任务用到的成员：余额、扣费、翻译、关键词、SKU和尺码
     public static partial class XWFSHY
     {
-        //服务器答复的原文 {"d":"{rcode,msg}"}，网络不通时 rcode 为 netErrow
-        private static string vendorAnswer(JObject _data, string _method)
-        {
-            JObject d = PublicFunctions.WebBackJsonData(_data, _method);
-            return d == null ? "{\"d\":\"{rcode:'netErrow',msg:'netErrow'}\"}" : new JObject { ["d"] = d.ToString() }.ToString();
-        }
-
         //查询余额：成功时 rcode 为 CheckSucceed，msg 为加密的 {myBalance,myServertime,mynowtime}
         public static string uLhWzFtvBA()
         {
-            return vendorAnswer(new JObject { ["uname"] = MainWindow.lgUserName, ["uhardiskid"] = MainWindow.hardDiskID }, "CheckBalance");
+            return PublicFunctions.WebBackJsonText(new JObject { ["uname"] = MainWindow.lgUserName, ["uhardiskid"] = MainWindow.hardDiskID }, "CheckBalance");
         }
 
         //按新链接数扣费：成功时 rcode 为 ReduceSucceed，msg 为加密的新余额
         public static string aci6DvmQTO(int _count)
         {
-            return vendorAnswer(new JObject { ["uname"] = MainWindow.lgUserName, ["uhardiskid"] = MainWindow.hardDiskID, ["linkcount"] = _count }, "ReduceBalance");
+            return PublicFunctions.WebBackJsonText(new JObject { ["uname"] = MainWindow.lgUserName, ["uhardiskid"] = MainWindow.hardDiskID, ["linkcount"] = _count }, "ReduceBalance");
         }
 
         //百度翻译（设置 TranslateUrl）：译文各段以换行连接，失败时返回null
