@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text;
 using System.Windows;
 
 namespace DownImg
@@ -12,6 +13,8 @@ namespace DownImg
         protected override void OnStartup(StartupEventArgs e)
         {
             base.OnStartup(e);
+            // gb2312 (SomeAuthorize's AE token calls) needs the code-pages provider on .NET 10
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             string dir = AppDomain.CurrentDomain.BaseDirectory;
             Directory.CreateDirectory(dir + "sysdata");
             Directory.CreateDirectory(dir + "data");

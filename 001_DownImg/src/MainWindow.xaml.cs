@@ -26,11 +26,13 @@ namespace DownImg
         public static string my1688id = ConfigurationManager.AppSettings["My1688Id"];
         public static string my1688key = ConfigurationManager.AppSettings["My1688Key"];
         public static string lgUserName = "", lgUserNameMD5, lgUserPWDMD5, hardDiskID, UserType, myip, myaddress, serverEndTime, serverNowTime;
-        public static string user1688AccessToken, myOSSdir, myOSSkey, myOSSpwd, myOSSendpoint, myOSSbucketName, endpoint, bucketName;
+        public static string user1688AccessToken, myOSSdir, myOSSkey, myOSSpwd, myOSSendpoint, myOSSbucketName;
+        // the program's own OSS space (空间A of 图片上传): host without scheme, bucket, keys
+        public static string endpoint = ConfigurationManager.AppSettings["OssEndpoint"], bucketName = ConfigurationManager.AppSettings["OssBucket"];
         public static int leftjifen, downImgWaitTime, ServerType;
         public static bool downAllImg, markcolortext, myOSSselected, Author;
         public static object CchooseImg, Cpinfo, CpinfoX, CattachSku;
-        public static JObject someKeys;
+        public static JObject someKeys = new JObject { ["OSSkey"] = ConfigurationManager.AppSettings["OssKey"] ?? "", ["OSSsecret"] = ConfigurationManager.AppSettings["OssSecret"] ?? "" };
         public static BulkInfo bkinfo = new BulkInfo();
         public static tasks Ctasks;
         /// <summary>

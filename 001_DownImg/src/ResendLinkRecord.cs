@@ -6,7 +6,7 @@ using Newtonsoft.Json.Linq;
 namespace DownImg
 {
     /// <summary>
-    /// Sends the publish record of one row again, when the send after publishing got no
+    /// Sends the publish record of one row again, with the row data, when the send after publishing got no
     /// "RecordSucceed". The row is read anew by its number.
     /// </summary>
     public class ResendLinkRecord
@@ -25,9 +25,7 @@ namespace DownImg
                 DataSet ds = SQLiteHelper.ExecuteDataSet(SQLiteHelper.CreateCommand("SELECT * FROM prolist WHERE number = @number", new SQLiteParameter("@number", number)));
                 if (ds == null || ds.Tables.Count < 1 || ds.Tables[0].Rows.Count < 1) return false;
                 DataRow dr = ds.Tables[0].Rows[0];
-                // As after publishing, rows in state "6" or "7" send the record without the row data.
-                bool includeMainData = dr["pstatetype"].ToString() != "6" && dr["pstatetype"].ToString() != "7";
-                string reply = LazadaProductPublisher.SendProductRecord(new SellerSkuForRecord(new JArray(OutXLS.getSSkus(dr)), dr), includeMainData, false);
+                string reply = LazadaProductPublisher.SendProductRecord(new SellerSkuForRecord(new JArray(OutXLS.getSSkus(dr)), dr), true, false);
                 return reply != null && reply.Contains("RecordSucceed");
             }
             catch

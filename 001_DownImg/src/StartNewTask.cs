@@ -125,11 +125,12 @@ namespace DownImg
             }
         }
 
-        //结束采集：写状态并保存整行
+        //结束采集（失败）：清空本次的价格，写状态并保存整行，"只重新采集失败的"据价格为空重新采集
         private static void endWithState(DataRow _dr, string _state)
         {
             lock (_dr.Table)
             {
+                _dr["pnewprice"] = "";
                 _dr["pstate"] = _state;
                 DBoprations.saveRowToDBprolist(_dr);
             }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Net;
+using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json;
@@ -25,13 +26,18 @@ namespace DownImg
             return PublicFunctions.WebBackJsonText(new JObject { ["uname"] = MainWindow.lgUserName, ["uhardiskid"] = MainWindow.hardDiskID, ["linkcount"] = _count }, "ReduceBalance");
         }
 
-        //百度翻译（设置 TranslateUrl）：译文各段以换行连接，失败时返回null
+        //百度翻译的地址、appid和密钥（设置 TranslateUrl、TranslateAppId、TranslateKey）
+        public static string translateUrl = ConfigurationManager.AppSettings["TranslateUrl"], translateAppId = ConfigurationManager.AppSettings["TranslateAppId"] ?? "", translateKey = ConfigurationManager.AppSettings["TranslateKey"] ?? "";
+
+        //百度翻译：sign 为 appid+q+salt+密钥 的MD5（小写）；译文各段以换行连接，失败时返回null
         private static string translate(string _text, string _from, string _to)
         {
             if (string.IsNullOrEmpty(_text)) return null;
             try
             {
-                string url = ConfigurationManager.AppSettings["TranslateUrl"] + "?q=" + Uri.EscapeDataString(_text) + "&from=" + _from + "&to=" + _to + "&appid=&salt=" + new Random().Next(10000, 99999) + "&sign=";
+                string salt = new Random().Next(10000, 99999).ToString();
+                string sign = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(translateAppId + _text + salt + translateKey))).ToLowerInvariant();
+                string url = translateUrl + "?q=" + Uri.EscapeDataString(_text) + "&from=" + _from + "&to=" + _to + "&appid=" + translateAppId + "&salt=" + salt + "&sign=" + sign;
                 using (WebClient wc = new WebClientWithOutTime())
                 {
                     wc.Encoding = Encoding.UTF8;

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace DownImg.Tests
 {
-    // Request signing of the 1688 open API and of Flickr.
+    // Request signing of the 1688 open API, of Flickr and of the translation service.
     public class SigningTests
     {
         [Fact]
@@ -29,6 +29,23 @@ namespace DownImg.Tests
             string expected = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("abcapi_keykey1frobfrob9permswrite"))).ToLowerInvariant();
             Assert.StartsWith("https://www.flickr.com/services/auth/?perms=write&api_key=key1&frob=frob9&", url);
             Assert.EndsWith("api_sig=" + expected, url);
+        }
+
+        [Fact]
+        public void Translation_request_carries_md5_of_appid_text_salt_and_key()
+        {
+            using (LocalLazada baidu = new LocalLazada())
+            {
+                XWFSHY.translateUrl = baidu.BaseUrl;
+                XWFSHY.translateAppId = "20150630";
+                XWFSHY.translateKey = "k9";
+                baidu.Answer = "{\"trans_result\":[{\"dst\":\"red\"},{\"dst\":\"dress\"}]}";
+                Assert.Equal("red\r\ndress", XWFSHY.BaiduFY("红色 连衣裙", "zh", "en", true));
+                string expected = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("20150630红色 连衣裙" + baidu.LastQuery["salt"] + "k9"))).ToLowerInvariant();
+                Assert.Equal("红色 连衣裙", baidu.LastQuery["q"]);
+                Assert.Equal("20150630", baidu.LastQuery["appid"]);
+                Assert.Equal(expected, baidu.LastQuery["sign"]);
+            }
         }
     }
 }
