@@ -76,8 +76,8 @@ namespace DownImg
 			}
 			// Uppercase UL/LI tags are lowercased and line breaks removed before the HTML goes
 			// into the request.
-			string highlight = dr["lazadahighlight"].ToString().Replace("UL", "ul").Replace("LI", "li").Replace(Environment.NewLine, "");
-			string description = dr["lazadadescription"].ToString().Replace("UL", "ul").Replace("LI", "li").Replace(Environment.NewLine, "");
+			string highlight = Regex.Replace(dr["lazadahighlight"].ToString(), "</?(UL|LI)\\b", m => m.Value.ToLower()).Replace(Environment.NewLine, "");
+			string description = Regex.Replace(dr["lazadadescription"].ToString(), "</?(UL|LI)\\b", m => m.Value.ToLower()).Replace(Environment.NewLine, "");
 			attributes["short_description"] = highlight;
 			attributes["description_ms"] = description;
 			attributes["description"] = description;
@@ -601,7 +601,7 @@ namespace DownImg
 						})
 						{
 							IsBackground = true
-						}.Start(new SellerSkuForRecord(sellerSkus, dr));
+						}.Start(new SellerSkuForRecord(sellerSkus, dr.Table.Clone().LoadDataRow(dr.ItemArray, true)));
 					}
 					else
 					{
@@ -611,7 +611,7 @@ namespace DownImg
 						})
 						{
 							IsBackground = true
-						}.Start(new SellerSkuForRecord(sellerSkus, dr));
+						}.Start(new SellerSkuForRecord(sellerSkus, dr.Table.Clone().LoadDataRow(dr.ItemArray, true)));
 					}
 					dr["pstatetype"] = "1";
 					result = 1;
@@ -645,7 +645,7 @@ namespace DownImg
 
 		/// <summary>
 		/// Returns the reply text, or null when nothing was sent or the send failed. A reply without
-		/// "RecordSucceed" schedules resends only when resendLater is true.
+		/// "RecordSucceed", or a failed send, schedules resends only when resendLater is true.
 		/// </summary>
 		public static string SendProductRecord(object state, bool includeMainData, bool resendLater = true)
 		{
@@ -704,6 +704,10 @@ namespace DownImg
 			}
 			catch
 			{
+				if (resendLater)
+				{
+					LazadaProductPublisher.ResendRecordLater(((SellerSkuForRecord)state).DR["number"].ToString());
+				}
 				return null;
 			}
 		}

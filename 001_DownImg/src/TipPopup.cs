@@ -138,7 +138,7 @@ namespace DownImg
                     foreach (string _st in _strlray)
                     {
                         Label _label = new Label();
-                        _label.Content = _st;
+                        _label.Content = _st.Replace("_", "__");
                         stp.Children.Add(_label);
 
                     }

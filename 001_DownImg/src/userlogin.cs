@@ -338,6 +338,7 @@ namespace DownImg
                         myLoginTimer.Stop();
                         myLoginTimer = null;
                     }
+                    return;
                 }
                 loginErrowTimes = 0;
                 var fs = new FileStream(AppDomain.CurrentDomain.BaseDirectory + "\\sysdata\\userinfo.act", FileMode.OpenOrCreate);
@@ -366,6 +367,7 @@ namespace DownImg
                 {
                     button2.IsEnabled = false;
                     textBlock1.Content = "账号或密码错误,自动退出";
+                    Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new Action(delegate { }));
                     System.Threading.Thread.Sleep(2000);
                     Window LoginWindow = Window.GetWindow(this);
                     LoginWindow.DialogResult = false;

@@ -382,7 +382,7 @@ namespace ImageEditorEx.ImgEditorControl
                 }
                 else if (iData.GetDataPresent(typeof(System.Drawing.Bitmap)))
                 {
-                    System.Drawing.Bitmap bt = (System.Drawing.Bitmap)iData.GetData(typeof(System.Drawing.Bitmap));
+                    using System.Drawing.Bitmap bt = (System.Drawing.Bitmap)iData.GetData(typeof(System.Drawing.Bitmap));
                     Image newImage = new Image();
                     DragControlHelper.SetIsEditable(newImage, true);
                     DragControlHelper.SetIsSelectable(newImage, true);
@@ -676,9 +676,9 @@ namespace ImageEditorEx.ImgEditorControl
             }
             PngBitmapEncoder pngen = new PngBitmapEncoder();
             pngen.Frames.Add(BitmapFrame.Create(e.MyRenderTargetBitmap));
-            MemoryStream ms = new MemoryStream();
+            using MemoryStream ms = new MemoryStream();
             pngen.Save(ms);
-            Bitmap tubit = new Bitmap(ms);
+            using Bitmap tubit = new Bitmap(ms);
             if (PreBitmap != null)
             {
                 // The paint layer is merged into a new bitmap. Undo is recorded only when the
@@ -770,12 +770,20 @@ namespace ImageEditorEx.ImgEditorControl
 
         private void ButtonOutterCut_Click(object sender, RoutedEventArgs e)
         {
+            if (PreBitmap == null)
+            {
+                return;
+            }
             PART_OutMask.isShowCuteMark = true;
             OprationPanle.IsEnabled = false;
         }
 
         private void ButtonInnerCut_Click(object sender, RoutedEventArgs e)
         {
+            if (PreBitmap == null)
+            {
+                return;
+            }
             PART_InnerMask.isShowCuteMark = true;
             PART_InnerMask.Width = PreBitmap.Width;
             PART_InnerMask.Height = PreBitmap.Height;
