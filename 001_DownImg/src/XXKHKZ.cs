@@ -601,17 +601,17 @@ namespace DownImg
                         if (img2 == true && rlr2 == true)
                         {
                             hv1dupszimgs();
-                            StartNewTask.waitDownImgCount += 1;
+                            Interlocked.Increment(ref StartNewTask.waitDownImgCount);
                         }
                         if (img1 == true && rlr1 == true)
                         {
                             hv4dupszimgs();
-                            StartNewTask.waitDownImgCount += 1;
+                            Interlocked.Increment(ref StartNewTask.waitDownImgCount);
                         }
                         if (img3 == true && rlr3 == true)
                         {
                             hv5dupszimgs();
-                            StartNewTask.waitDownImgCount += 1;
+                            Interlocked.Increment(ref StartNewTask.waitDownImgCount);
                         }
 
                     }
@@ -892,14 +892,16 @@ namespace DownImg
         {
             DownAContentImg sampo11 = (DownAContentImg)threadNo11;
 
+            if (1 + sampo11.index == tempimgs1688.GetLength(0))
+            {
+                Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
+            }
             WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
                 myWebClient.DownloadFile(sampo11.webpath, sampo11.filepath);
-                // faniip is updated from several threads without interlocking, so concurrent
-                // increments can be lost.
-                this.faniip[0] += 1;
+                Interlocked.Increment(ref this.faniip[0]);
             }
             catch
             {
@@ -907,7 +909,7 @@ namespace DownImg
                 try
                 {
                     myWebClient.DownloadFile(sampo11.webpath, sampo11.filepath);
-                    this.faniip[0] += 1;
+                    Interlocked.Increment(ref this.faniip[0]);
                 }
                 catch
                 {
@@ -915,11 +917,11 @@ namespace DownImg
                     try
                     {
                         myWebClient.DownloadFile(sampo11.webpath, sampo11.filepath);
-                        this.faniip[0] += 1;
+                        Interlocked.Increment(ref this.faniip[0]);
                     }
                     catch
                     {
-                        this.faniip[0] += 1;
+                        Interlocked.Increment(ref this.faniip[0]);
                     }
                 }
 
@@ -989,7 +991,7 @@ namespace DownImg
                 {
                     if (j + 1 == tempskus1688.GetLength(0))
                     {
-                        StartNewTask.waitDownImgCount -= 1;
+                        Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
                     }
                 }
                 else
@@ -1016,7 +1018,7 @@ namespace DownImg
             // finishes.
             if (1 + sampo12.index == tempskus1688.GetLength(0))
             {
-                StartNewTask.waitDownImgCount -= 1;
+                Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
             }
             WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
@@ -1024,7 +1026,7 @@ namespace DownImg
             {
                 Bitmap bmp1 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
                 saveColorImg(bmp1, sampo12.index);
-                this.faniip[2] += 1;
+                Interlocked.Increment(ref this.faniip[2]);
             }
             catch
             {
@@ -1033,7 +1035,7 @@ namespace DownImg
                 {
                     Bitmap bmp2 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
                     saveColorImg(bmp2, sampo12.index);
-                    this.faniip[2] += 1;
+                    Interlocked.Increment(ref this.faniip[2]);
                 }
                 catch
                 {
@@ -1042,11 +1044,11 @@ namespace DownImg
                     {
                         Bitmap bmp3 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
                         saveColorImg(bmp3, sampo12.index);
-                        this.faniip[2] += 1;
+                        Interlocked.Increment(ref this.faniip[2]);
                     }
                     catch
                     {
-                        this.faniip[2] += 1;
+                        Interlocked.Increment(ref this.faniip[2]);
                     }
                 }
             }
@@ -1109,7 +1111,7 @@ namespace DownImg
                 {
                     markedimg.Save(tempskus1688[index, 1], ImageFormat.Jpeg);
                     markedimg.Dispose();
-                    colorMarkedImgs.Add(tempskus1688[index, 1]);
+                    lock (temprow.Table) colorMarkedImgs.Add(tempskus1688[index, 1]);
                 }
                 bmp.Dispose();
             }
@@ -1135,8 +1137,12 @@ namespace DownImg
             Graphics g = Graphics.FromImage(newimg);
             // The blue copy is drawn 2 px down and right first, so the yellow text on top gets a
             // shadow.
-            g.DrawString(colortext, new Font("Verdana", fontsize), new SolidBrush(shadowcolor), new System.Drawing.Point(textpoint.X + 2, textpoint.Y + 2));
-            g.DrawString(colortext, new Font("Verdana", fontsize), new SolidBrush(forecolor), textpoint);
+            using (Font font = new Font("Verdana", fontsize))
+            using (SolidBrush shadowbrush = new SolidBrush(shadowcolor), forebrush = new SolidBrush(forecolor))
+            {
+                g.DrawString(colortext, font, shadowbrush, new System.Drawing.Point(textpoint.X + 2, textpoint.Y + 2));
+                g.DrawString(colortext, font, forebrush, textpoint);
+            }
             g.Dispose();
             return newimg;
         }
@@ -1146,14 +1152,14 @@ namespace DownImg
             DownAContentImg sampo13 = (DownAContentImg)threadNo13;
             if (1 + sampo13.index == tempskus1688.GetLength(0))
             {
-                StartNewTask.waitDownImgCount -= 1;
+                Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
             }
             WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
                 myWebClient.DownloadFile(sampo13.webpath, sampo13.filepath);
-                this.faniip[2] += 1;
+                Interlocked.Increment(ref this.faniip[2]);
             }
             catch
             {
@@ -1161,7 +1167,7 @@ namespace DownImg
                 try
                 {
                     myWebClient.DownloadFile(sampo13.webpath, sampo13.filepath);
-                    this.faniip[2] += 1;
+                    Interlocked.Increment(ref this.faniip[2]);
                 }
                 catch
                 {
@@ -1169,11 +1175,11 @@ namespace DownImg
                     try
                     {
                         myWebClient.DownloadFile(sampo13.webpath, sampo13.filepath);
-                        this.faniip[2] += 1;
+                        Interlocked.Increment(ref this.faniip[2]);
                     }
                     catch
                     {
-                        this.faniip[2] += 1;
+                        Interlocked.Increment(ref this.faniip[2]);
                     }
                 }
             }
@@ -1223,19 +1229,19 @@ namespace DownImg
             if (endno >= rContentImgUrls.Count)
             {
                 endno = rContentImgUrls.Count;
-                StartNewTask.waitDownImgCount -= 1;
+                Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
             }
             WebClientWithOutTime myWebClient = new WebClientWithOutTime();
             myWebClient.Headers.Add("User-Agent", "Chrome");
             for (int i = startno; i < endno; i++)
             {
                 // Each image raises waitDownImgCount while it downloads and lowers it afterwards.
-                StartNewTask.waitDownImgCount += 1;
+                Interlocked.Increment(ref StartNewTask.waitDownImgCount);
                 string savepath = channelfilepath + "\\d" + (i + 1).ToString("0#") + ".jpg";
                 try
                 {
                     myWebClient.DownloadFile(rContentImgUrls[i].ToString(), savepath);
-                    this.faniip[5] += 1;
+                    Interlocked.Increment(ref this.faniip[5]);
                 }
                 catch
                 {
@@ -1243,7 +1249,7 @@ namespace DownImg
                     try
                     {
                         myWebClient.DownloadFile(rContentImgUrls[i].ToString(), savepath);
-                        this.faniip[5] += 1;
+                        Interlocked.Increment(ref this.faniip[5]);
                     }
                     catch
                     {
@@ -1251,11 +1257,11 @@ namespace DownImg
                         try
                         {
                             myWebClient.DownloadFile(rContentImgUrls[i].ToString(), savepath);
-                            this.faniip[5] += 1;
+                            Interlocked.Increment(ref this.faniip[5]);
                         }
                         catch
                         {
-                            this.faniip[5] += 1;
+                            Interlocked.Increment(ref this.faniip[5]);
                         }
                     }
                 }
@@ -1276,7 +1282,7 @@ namespace DownImg
                         DBoprations.saveStateToDBprolist(temprow);
                     }
                 }
-                StartNewTask.waitDownImgCount -= 1;
+                Interlocked.Decrement(ref StartNewTask.waitDownImgCount);
             }
             myWebClient.Dispose();
         }
@@ -1315,9 +1321,7 @@ namespace DownImg
             Bitmap mergedimg = ConvertImage.MergerImg(800, 2, 2, imgs);
             if (mergedimg != null)
             {
-                // Split('.') cuts at the first dot anywhere in the full path, not only at the
-                // extension.
-                string mergedpath = colorMarkedImgs[0].Split('.')[0] + "合并X" + ConvertImage.CreateRandomCode() + ".jpg";
+                string mergedpath = Path.ChangeExtension(colorMarkedImgs[0], null) + "合并X" + ConvertImage.CreateRandomCode() + ".jpg";
                 if (File.Exists(mergedpath))
                 {
                     File.Delete(mergedpath);
