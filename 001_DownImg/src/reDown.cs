@@ -117,13 +117,13 @@ namespace DownImg
                 if (!File.Exists(checkFile))
                 {
                     // Each image gets up to three attempts. Only a successful download increments
-                    // dimgs[1]. Several threads write to it without a lock.
+                    // dimgs[1].
                     for (int tryNo = 0; tryNo < 3; tryNo++)
                     {
                         try
                         {
                             wc.DownloadFile(urlAndNames[f, 1], checkFile);
-                            dimgs[1] += 1;
+                            Interlocked.Increment(ref dimgs[1]);
                             break;
                         }
                         catch { }
@@ -394,6 +394,7 @@ namespace DownImg
             catch { }
         }
         int haveDownDataCount = 0;
+        int runningPageCount = 0;
         public void reLoadDo(object _reLoadDRL)
         {
             tasks.isBulking = true;
@@ -406,6 +407,7 @@ namespace DownImg
             int pageCount = _ErrorDRL.Count / pageSize;
             if (_ErrorDRL.Count % pageSize > 0) pageCount++;
             List<System.Data.DataRow>[] lSDRR = new List<System.Data.DataRow>[pageCount];
+            runningPageCount = pageCount;
             for (int i = 0; i < pageCount; i++)
             {
                 lSDRR[i] = _ErrorDRL.GetRange(i * pageSize, (_ErrorDRL.Count > (i + 1) * pageSize) ? pageSize : (_ErrorDRL.Count - i * pageSize));
@@ -426,11 +428,11 @@ namespace DownImg
             {
                 try
                 {
-                    // This counter is shared by all page threads without a lock. Progress is
+                    // This counter is shared by all page threads. Progress is
                     // measured against the full selection.
-                    haveDownDataCount++;
-                    MainWindow.bkinfo.ipbvalue = 100 * haveDownDataCount / reLoadDRL.Count;
-                    MainWindow.bkinfo.ibulkstate = string.Format("{0}/{1}", haveDownDataCount, reLoadDRL.Count);
+                    int haveDown = Interlocked.Increment(ref haveDownDataCount);
+                    MainWindow.bkinfo.ipbvalue = 100 * haveDown / reLoadDRL.Count;
+                    MainWindow.bkinfo.ibulkstate = string.Format("{0}/{1}", haveDown, reLoadDRL.Count);
                     // Unless "全部重新采集" is selected, rows that already have a new price are skipped.
                     if ((_ErrorDRL[i]["pnewprice"].ToString().Trim() != "") && (reLoadAll == false)) { continue; }
                     if ((_ErrorDRL[i]["poriglink"].ToString().Trim() == "") || (_ErrorDRL[i]["pjisangongshi"].ToString().Trim() == "")) { continue; }
@@ -452,7 +454,8 @@ namespace DownImg
                 }
                 catch { }
             }
-            tasks.isBulking = false;
+            // Only the last page thread to finish ends the bulk operation.
+            if (Interlocked.Decrement(ref runningPageCount) == 0) tasks.isBulking = false;
         }
 
         private void checkBox2_Checked(object sender, RoutedEventArgs e)
