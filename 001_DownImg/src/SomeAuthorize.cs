@@ -563,7 +563,7 @@ namespace DownImg
             sPara.Add("redirect_uri", redirecturix);
             sPara.Add("state", "ASCYY");
             string signx = sign1688("", sPara, _jkeys["appseceret"].ToString());
-            string flink = "http://authhz.alibaba.com/auth/" + appkeyx + "&site=aliexpress&redirect_uri=" + redirecturix + "&state=ASCYY&_aop_signature=" + signx;
+            string flink = "http://authhz.alibaba.com/auth/authorize.htm?client_id=" + appkeyx + "&site=aliexpress&redirect_uri=" + redirecturix + "&state=ASCYY&_aop_signature=" + signx;
 
             return flink;
         }

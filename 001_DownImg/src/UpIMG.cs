@@ -174,6 +174,8 @@ namespace DownImg
                         Thread.Sleep(4000);
                         thisImgsPath = LazadaUpOneImgDo((string)_oimgpath);
                     }
+                    lock (lockObj)
+                    {
                     if (thisImgsPath.Trim().StartsWith("http"))
                     {
                         if (upImgPathDicXX.ContainsKey(carpath))
@@ -185,8 +187,6 @@ namespace DownImg
                             upImgPathDicXX.Add(carpath, thisImgsPath);
                         }
                     }
-                    lock (lockObj)
-                    {
                         haveUpZoushou++;
                         LazadaReplaceToNetAdress(upImgPathDicXX);
                     }   
@@ -206,17 +206,18 @@ namespace DownImg
                 if (File.Exists(originPath[i]))
                 {
                     FileInfo fi = new FileInfo(originPath[i]);
+                    string upPath = originPath[i];
                     if (fi.Length > 2465792)
                     {
                         try
                         {
-                            originPath[i] = ConvertImage.convertToZaitu(originPath[i]);
+                            upPath = ConvertImage.convertToZaitu(originPath[i]);
                         }
                         catch { }
                     }
                     if (fi.Length > 5120)
                     {
-                        string thisImgsPath = LazadaUpOneImgDo(originPath[i]);
+                        string thisImgsPath = LazadaUpOneImgDo(upPath);
                         if (thisImgsPath.Trim().StartsWith("http"))
                         {
                             updimgcount++;
@@ -258,7 +259,7 @@ namespace DownImg
         {
             if (cupDR == null) return;
             if (_pathDic == null) return;
-            if (_pathDic.Count < 1) return;
+            if (_pathDic.Count < 1 && haveUpZoushou < needUpZoushou) return;
             allimgcount = 0;
             updimgcount = 0;
             errowimgcount = 0;
@@ -313,7 +314,7 @@ namespace DownImg
                                 {
                                     errowimgcount++;
                                 }
-                                if (netfristimgpath.Length < 5) netfristimgpath = csarray[0].ToString();
+                                if (netfristimgpath.Length < 5 && csarray[0].ToString().Trim().StartsWith("http")) netfristimgpath = csarray[0].ToString();
                             }
                         }
                     }
@@ -845,7 +846,14 @@ namespace DownImg
             JObject jappKeys = new JObject();
             jappKeys["appkey"] = jAeKeys["TBappkey"];
             jappKeys["accesstoken"] = jAeKeys["TBaccessToken"];
-            return AEgetAlbumList(jappKeys);
+            try
+            {
+                return AEgetAlbumList(jappKeys);
+            }
+            catch
+            {
+                return null;
+            }
         }
 
         public static Dictionary<string, string> AEgetAlbumList(JObject _jAeKeys)
@@ -890,7 +898,7 @@ namespace DownImg
             }
             catch
             {
-                return null;
+                throw;
             }
         }
 

@@ -1,14 +1,16 @@
 using System;
 using System.Collections.Generic;
+using System.Net;
 using System.Security.Cryptography;
 using System.Text;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace DownImg.Tests
 {
-    // Request signing of the 1688 open API, of Flickr and of the translation service.
+    // Request signing of the 1688 open API, of Flickr, of the translation service and of the AE photo bank.
     public class SigningTests
     {
         [Fact]
@@ -29,6 +31,32 @@ namespace DownImg.Tests
             string expected = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes("abcapi_keykey1frobfrob9permswrite"))).ToLowerInvariant();
             Assert.StartsWith("https://www.flickr.com/services/auth/?perms=write&api_key=key1&frob=frob9&", url);
             Assert.EndsWith("api_sig=" + expected, url);
+        }
+
+        [Fact]
+        public void AE_auth_link_names_the_app_key_as_client_id()
+        {
+            JObject keys = new JObject { ["appkey"] = "key1", ["appseceret"] = "abc", ["redirecturi"] = "http://back.example/" };
+            string link = new SomeAuthorize().AEgetAuthLink(keys);
+            Assert.StartsWith("http://authhz.alibaba.com/auth/authorize.htm?client_id=key1&site=aliexpress&redirect_uri=http://back.example/&state=ASCYY&_aop_signature=", link);
+        }
+
+        [Fact]
+        public void AE_album_check_gives_no_keys_when_the_album_list_cannot_be_read()
+        {
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:1");
+            UpIMG.jAeKeys["TBappsecret"] = "abc";
+            try
+            {
+                JObject keys = new JObject { ["appkey"] = "key1", ["appseceret"] = "abc", ["accesstoken"] = "old", ["refreshtoken"] = "r1", ["albumid"] = "7" };
+                Assert.Null(UpIMG.checkAlbumID(keys));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+                UpIMG.jAeKeys.Remove("TBappsecret");
+            }
         }
 
         [Fact]
