@@ -152,7 +152,10 @@ namespace DownImg
             // concurrently running publish threads.
             if (imore != 1)
             {
-                MainWindow.bkinfo.ibulkErrowCount += 1;
+                lock (MainWindow.bkinfo)
+                {
+                    MainWindow.bkinfo.ibulkErrowCount += 1;
+                }
             }
         }
     }

@@ -72,6 +72,7 @@ namespace DownImg
                 if ( string.IsNullOrEmpty(this.textBox1.Text) )
                 {
                     this.TIPS.Content = "没选本地放图片的文件夹";
+                    this.button1.IsEnabled = true;
                     return;
                 }
                 // Trims spaces and any trailing or leading backslashes, then adds exactly one
@@ -82,6 +83,7 @@ namespace DownImg
                 if (string.IsNullOrEmpty(this.textBox2.Text))
                 {
                     this.TIPS.Content = "没填OSS放图片的文件夹";
+                    this.button1.IsEnabled = true;
                     return;
                 }
                 // Same normalising for the OSS folder with '/'. " /shop/ " becomes "shop/".
@@ -175,11 +177,13 @@ namespace DownImg
                             if (UpIMG.AEgetAlbumList() == null)
                             {
                                 this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "空间A不可用，换个时间试试吧" }); ;
+                                this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                                 return;//刷新正常，完不可用
                             }
                         }
                         else {
                             this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "空间A不可用，换个时间试试吧" }); ;
+                            this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                             return;
                         }
                     }
@@ -188,6 +192,7 @@ namespace DownImg
             else if (imgSpaceTyple == "AX")
             {
                 //替换路径，修改数据行更新情况
+                int errRows = 0;
                 for (int i = 0; i < upimgDRL.Count; i++)
                 {
                     System.Data.DataRow x = upimgDRL[i];
@@ -195,7 +200,7 @@ namespace DownImg
                     int counter = 0;//计数器，用于统计是否全部替换完毕
                     int counter2 = 0;//符合的计数器，
 
-                    // Any failure on a row, such as a missing column, drops that row silently and
+                    // Any failure on a row, such as a missing column or a failed save, is counted and
                     // the loop moves on to the next one.
                     try { 
                     //图片数量统计
@@ -251,16 +256,18 @@ namespace DownImg
 
                     x["pnewimgsurl"] = a2_y;
                     //保存数据行
-                     DBoprations.saveNewimgsurlToDBprolist(x);
+                     if (DBoprations.saveNewimgsurlToDBprolist(x) < 1) errRows++;
 
                      //反射已替换了
                      this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, (i + 1).ToString() + "/" + upimgDRL.Count.ToString() });
                     }
                     catch {
+                        errRows++;
                     }
                 }
                 //所有数据行处理结束
-                 this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, upimgDRL.Count.ToString() + "行 已全替换完成" });
+                 this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, errRows > 0 ? errRows.ToString() + "行替换出错，其余已替换" : upimgDRL.Count.ToString() + "行 已全替换完成" });
+                 this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                     // The path-rewrite mode ends here and never reaches the upload start or the
                     // window close below.
                     return;
@@ -288,6 +295,7 @@ namespace DownImg
                     if (!a)
                     {
                         this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "空间B不可用，请检查设置项" }); ;
+                        this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                         return;
                     }
 
@@ -297,6 +305,7 @@ namespace DownImg
                 catch
                 {
                     this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "空间B不可用，请检查设置项" }); ;
+                    this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                     return;
                 }
             }
@@ -338,6 +347,7 @@ namespace DownImg
                         }
                         else
                         {
+                            this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                             return;
                         }
                     }
@@ -346,6 +356,7 @@ namespace DownImg
 
                         this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "授权出错" });
 
+                        this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                         return;
                     }
 
@@ -394,6 +405,7 @@ namespace DownImg
                             }
                             else
                             {
+                                this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                                 return;
                             }
                         }
@@ -401,6 +413,7 @@ namespace DownImg
                         {
                             this.Dispatcher.BeginInvoke(new ImgSpaceState(this.dispalySpaceState), new object[] { false, "授权出错" });
 
+                            this.Dispatcher.BeginInvoke(new Action(() => this.button1.IsEnabled = true));
                             return;
                         }
        
@@ -474,7 +487,7 @@ namespace DownImg
         //多行，循环
         public void UpLoadImgByGroupDo(object _groupUpDRL)
         {
-            // Each group thread sets the flag on entry and clears it when its own loop ends.
+            // Each group thread sets the flag on entry; the group that finishes the last row clears it.
             tasks.isBulking = true;
             List<System.Data.DataRow> drl = (List<System.Data.DataRow>)_groupUpDRL;
 
@@ -484,7 +497,7 @@ namespace DownImg
                 for (int i = 0; i < drl.Count; i++)
                 {
                     string prodimgLinks = drl[i]["pnewimgsurl"].ToString();
-                    string[] imgL = prodimgLinks.Split(new char[] { ',' });//图片链接中逗号分隔
+                    string[] imgL = prodimgLinks.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);//图片链接中逗号分隔
                     int imgCount = 0;//实际有多少张图链接
                     foreach (string t in imgL)
                     {
@@ -495,7 +508,7 @@ namespace DownImg
                     }
                     // Counts rows, not images, across all groups. A skipped row still advances it,
                     // so the progress bar can reach the full row count.
-                    this.haveUpedImgCount++;
+                    Interlocked.Increment(ref this.haveUpedImgCount);
                     // Integer percent of all selected rows, not of this group. With 3 of 7 rows
                     // done it gives 300/7 = 42.
                     MainWindow.bkinfo.ipbvalue = 100 * this.haveUpedImgCount / ( this.upimgDRL.Count );
@@ -517,7 +530,7 @@ namespace DownImg
                 }
 
             }
-            tasks.isBulking = false;
+            if (this.haveUpedImgCount >= this.upimgDRL.Count) tasks.isBulking = false;
         }
 
         //每个图片上传之前就检查一遍
