@@ -263,8 +263,8 @@ namespace DownImg
                 preDr.ItemArray = mySelectedElement.Row.ItemArray;
                 preDr["pstatetype"] = "-3";
                 //添加记录
-                string qq = "INSERT INTO prolist (poriglink,pjisangongshi,padddate,pstatetype,ppid) values ('" + preDr["poriglink"].ToString() + "','" + preDr["pjisangongshi"].ToString() + "','" + preDr["padddate"].ToString() + "','" + preDr["pstatetype"].ToString() + "','" + preDr["ppid"].ToString() + "')";
-                string tid = SQLiteHelper.InsertAndReturnID(qq + ";select last_insert_rowid();");
+                string qq = "INSERT INTO prolist (poriglink,pjisangongshi,padddate,pstatetype,ppid) values (@poriglink,@pjisangongshi,@padddate,@pstatetype,@ppid)";
+                string tid = SQLiteHelper.ExecuteDataSet(SQLiteHelper.CreateCommand(qq + ";select last_insert_rowid();", new SQLiteParameter("@poriglink", preDr["poriglink"].ToString()), new SQLiteParameter("@pjisangongshi", preDr["pjisangongshi"].ToString()), new SQLiteParameter("@padddate", preDr["padddate"].ToString()), new SQLiteParameter("@pstatetype", preDr["pstatetype"].ToString()), new SQLiteParameter("@ppid", preDr["ppid"].ToString()))).Tables[0].Rows[0][0].ToString();
                 preDr["number"] = tid;
                 DBoprations.saveRowToDBprolist(preDr);
                 //添加记录 结束
@@ -309,6 +309,8 @@ namespace DownImg
 
         private void button109x_Click(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             if (isBulking == true)
             {
                 Pop_tagmod.PlacementTarget = (Button)sender;
@@ -437,6 +439,8 @@ namespace DownImg
 
         private void CheckBox_Checked(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 dr["pchecked"] = true;
@@ -446,6 +450,8 @@ namespace DownImg
 
         private void CheckBox_Unchecked(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             foreach (DataRow dr in ds.Tables[0].Rows)
             {
                 dr["pchecked"] = false;
@@ -646,11 +652,16 @@ namespace DownImg
                     }
                 }
             }
-            catch { }
+            catch (Exception)
+            {
+                MessageBox.Show("批量修改出错！");
+            }
         }
 
         private void buttonChosCatg_Click(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             if (isBulking == true)
             {
                 Pop_tagmod.PlacementTarget = (Button)sender;
@@ -684,6 +695,8 @@ namespace DownImg
 
         private void button104_Click(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             if (isBulking == true)
             {
                 Pop_tagmod.PlacementTarget = (Button)sender;
@@ -724,6 +737,8 @@ namespace DownImg
         }
         private void button108_Click(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             if (isBulking == true)
             {
                 Pop_tagmod.PlacementTarget = (Button)sender;
@@ -779,7 +794,7 @@ namespace DownImg
             {
                 e.Handled = true;
                 int maxC = listView2.Items.Count - 1;
-                if (maxC < 1)
+                if (maxC < 0)
                     return;
                 if (MainWindow.Ctasks == null)
                     return;
@@ -788,7 +803,7 @@ namespace DownImg
                 string kword = textBox1.Text.Trim().ToLower();
                 if (kword == "")
                     return;
-                if (Regex.IsMatch(kword, @"^\d[^\s]+$"))
+                if (Regex.IsMatch(kword, @"^\d[^\s]*$"))
                 {
                     foreach (DataRowView drv in listView2.Items)
                     {
@@ -977,6 +992,8 @@ namespace DownImg
 
         private void button108X_Click(object sender, RoutedEventArgs e)
         {
+            if (ds == null)
+                return;
             if (isBulking == true)
             {
                 Pop_tagmod.PlacementTarget = (Button)sender;
@@ -1078,7 +1095,7 @@ namespace DownImg
                 {
                     DataRow dr2 = dr.Row.Table.NewRow();
                     dr2.ItemArray = d.ItemArray;
-                    dr.Row.Table.Rows.InsertAt(dr2, idx + 1);
+                    dr.Row.Table.Rows.InsertAt(dr2, ++idx);
                 }
             }
         }
