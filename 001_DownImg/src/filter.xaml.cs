@@ -147,14 +147,14 @@ namespace DownImg
             double gj2 = Convert.ToDouble(numericUpDown6.Value);
             double gj21 = Convert.ToDouble(numericUpDown1.Value);
             //多条件直接在_baiKeyW前后加上空格
-            string _baiKeyW = " " + textBox1.Text.Trim().ToLower() + " ";
-            string _baiKeyC = " " + textBox2.Text.Trim().ToLower() + " ";
+            string _baiKeyW = " " + textBox1.Text.Trim().ToLower().Replace(" ", "  ") + " ";
+            string _baiKeyC = " " + textBox2.Text.Trim().ToLower().Replace(" ", "  ") + " ";
 
             //多条件直接在_yunKeyW前后加上空格
-            string _yunKeyW = " " + textBox3.Text.Trim().ToLower() + " ";
+            string _yunKeyW = " " + textBox3.Text.Trim().ToLower().Replace(" ", "  ") + " ";
             // An empty box pads to two spaces, which every padded title contains, so that keyword
             // test then always passes.
-            string _yunKeyC = " " + textBox4.Text.Trim().ToLower() + " ";
+            string _yunKeyC = " " + textBox4.Text.Trim().ToLower().Replace(" ", "  ") + " ";
 
 
 
