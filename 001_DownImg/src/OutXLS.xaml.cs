@@ -303,6 +303,10 @@ namespace DownImg
             }
             catch
             {
+                this.Dispatcher.BeginInvoke(new Action(() =>
+                {
+                    labelT1.Content = "导出出错，已停止导出";
+                }));
             }
         }
         public void completeOneDataRowTips(int _ELindex, int _CLindex, int _allLcount)
@@ -557,9 +561,9 @@ namespace DownImg
                                     {
                                         for (int irow = 2; irow <= maxrow; irow++) //从第二行开始
                                         {
-                                            // A null cell throws outside the inner try, which ends
-                                            // the whole import through the outer catch.
-                                            string strJcontent = worksheet.Cells[irow, 4].Value.ToString();
+                                            // A null cell reads as "", which fails to parse below
+                                            // and counts as an error.
+                                            string strJcontent = Convert.ToString(worksheet.Cells[irow, 4].Value);
                                             try
                                             {
                                                 JObject Jo = (JObject)JsonConvert.DeserializeObject(strJcontent);
@@ -567,10 +571,11 @@ namespace DownImg
                                                 // Expects an object with a "datas" array; other
                                                 // shapes throw and are counted as errors.
                                                 int rtX = JsonToDataRowX(datas, null);
-                                                // A zero or negative result counts as neither done
-                                                // nor error, so the finish test may never be met.
+                                                // A zero or negative result counts as an error.
                                                 if (rtX > 0)
                                                 { completedrow2++; }
+                                                else
+                                                { errowblerow2++; }
                                             }
                                             catch
                                             {
@@ -582,11 +587,10 @@ namespace DownImg
                                     }
                                     else 
                                     {
-                                        // The button is not re-enabled on this path, unlike the
-                                        // other stop paths.
                                         this.Dispatcher.BeginInvoke(new Action(() =>
                                         {
                                             labelT11.Content = "表格中无数据，已停止导入";
+                                            buttonIn.IsEnabled = true;
                                         }));
                                         return;
                                     }
