@@ -623,7 +623,7 @@ namespace DownImg
             else
             {
                 // Translates from the app's language into "zh" and caches the result. If the
-                // insert fails, the untranslated name is returned and the translation is lost.
+                // insert fails, the translation is still returned but not cached.
                 string value=XWFSHY.BaiduFY(CateName,AppConfigConst.GetAppLanguage,"zh",false);
                 string strSQL1 = "Insert into Category(CateName,ChineseName) values ('" + SqlText(CateName) + "','" + SqlText(value) + "')";
               try
@@ -633,7 +633,7 @@ namespace DownImg
                 }
               catch(Exception)
                {
-                return CateName;
+                return value;
                }
                
             }

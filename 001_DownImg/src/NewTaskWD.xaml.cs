@@ -536,7 +536,7 @@ namespace DownImg
                     }
                     catch
                     {
-                        
+                        MainWindow.bkinfo.ibulkErrowCount++;
                     }
                 }
 

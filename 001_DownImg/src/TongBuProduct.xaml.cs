@@ -146,20 +146,23 @@ namespace DownImg
                 string count = TongbuClient.GetCanTongbuCount();
                 if (string.IsNullOrEmpty(count))
                 {
+                    this.Dispatcher.BeginInvoke(new Action(() => { label2.Content = "查询出错"; button.IsEnabled = true; }));
                     return;
                 }
                 int countval = 0;
                 if (int.TryParse(count, out countval))
                 {
                     // A zero or unparsable count ends the thread before any shared progress state
-                    // is touched.
-                    if (countval == 0) return;
+                    // is touched; the count or the error is shown, and after an error the button
+                    // is enabled again for a retry.
+                    if (countval == 0) { this.Dispatcher.BeginInvoke(new Action(() => { label2.Content = count; })); return; }
                     MainWindow.bkinfo.iDownedTongbuConut = 0;
                     MainWindow.bkinfo.iAllTongbuConut = countval;
                     MainWindow.bkinfo.iIsTongbuIng = true;
                 }
                 else
                 {
+                    this.Dispatcher.BeginInvoke(new Action(() => { label2.Content = "查询出错"; button.IsEnabled = true; }));
                     return;
                 }
 

@@ -123,6 +123,7 @@ namespace DownImg
                 {
                     string strsql = "";
                     string xnewPath = System.IO.Path.GetDirectoryName(newdbPath);
+                    int errCount = 0;
                     for (int index = 0; index < ALindex; index++)
                     {
                         try
@@ -150,7 +151,7 @@ namespace DownImg
                         }
                         catch (Exception _e)
                         {
-
+                            errCount++;
                         }
                     }
                     if (MainWindow.Ctasks != null)
@@ -160,7 +161,7 @@ namespace DownImg
                     // The path is written only after all rows are processed, so it is remembered
                     // only after a pass that got that far.
                     writeSaveFolder(newdbPath);
-                    this.Dispatcher.BeginInvoke(new DelgOneDRcompleteShowTips(completeOneDataRowTips), ALindex, ALindex, "导入完成");
+                    this.Dispatcher.BeginInvoke(new DelgOneDRcompleteShowTips(completeOneDataRowTips), ALindex, ALindex, errCount > 0 ? string.Format("导入完成，{0}条出错", errCount) : "导入完成");
                 }
                 else
                 {

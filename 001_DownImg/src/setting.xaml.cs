@@ -181,7 +181,11 @@ namespace DownImg
                         MainWindow.myOSSselected = false;
                     }
 
-                    Save_myOSSSetting(Kv);
+                    if (!Save_myOSSSetting(Kv))
+                    {
+                        this.Dispatcher.BeginInvoke(new Mymydelegate(displayTipsAndChangeButton2), "当前空间有效，但保存失败", true);
+                        return;
+                    }
 
                     //提示，并，保存
                     this.Dispatcher.BeginInvoke(new Mymydelegate(displayTipsAndChangeButton2), "当前空间有效，并已保存", false);
