@@ -65,9 +65,9 @@ namespace DownImg
             return ExecuteNonQuery(CreateCommand(sql));
         }
 
-        public static object ExecuteScalar(string sql)
+        public static object ExecuteScalar(string sql, params SQLiteParameter[] ps)
         {
-            SQLiteCommand cmd = CreateCommand(sql);
+            SQLiteCommand cmd = CreateCommand(sql, ps);
             using (Open(cmd))
             {
                 return cmd.ExecuteScalar();
@@ -78,11 +78,11 @@ namespace DownImg
         /// Runs an INSERT followed by "select last_insert_rowid()" and returns the new id, or "" when
         /// it fails.
         /// </summary>
-        public static string InsertAndReturnID(string sql)
+        public static string InsertAndReturnID(string sql, params SQLiteParameter[] ps)
         {
             try
             {
-                object id = ExecuteScalar(sql);
+                object id = ExecuteScalar(sql, ps);
                 return id == null ? "" : id.ToString();
             }
             catch

@@ -264,7 +264,7 @@ namespace DownImg
                 preDr["pstatetype"] = "-3";
                 //添加记录
                 string qq = "INSERT INTO prolist (poriglink,pjisangongshi,padddate,pstatetype,ppid) values (@poriglink,@pjisangongshi,@padddate,@pstatetype,@ppid)";
-                string tid = SQLiteHelper.ExecuteDataSet(SQLiteHelper.CreateCommand(qq + ";select last_insert_rowid();", new SQLiteParameter("@poriglink", preDr["poriglink"].ToString()), new SQLiteParameter("@pjisangongshi", preDr["pjisangongshi"].ToString()), new SQLiteParameter("@padddate", preDr["padddate"].ToString()), new SQLiteParameter("@pstatetype", preDr["pstatetype"].ToString()), new SQLiteParameter("@ppid", preDr["ppid"].ToString()))).Tables[0].Rows[0][0].ToString();
+                string tid = SQLiteHelper.InsertAndReturnID(qq + ";select last_insert_rowid();", new SQLiteParameter("@poriglink", preDr["poriglink"].ToString()), new SQLiteParameter("@pjisangongshi", preDr["pjisangongshi"].ToString()), new SQLiteParameter("@padddate", preDr["padddate"].ToString()), new SQLiteParameter("@pstatetype", preDr["pstatetype"].ToString()), new SQLiteParameter("@ppid", preDr["ppid"].ToString()));
                 preDr["number"] = tid;
                 DBoprations.saveRowToDBprolist(preDr);
                 //添加记录 结束
