@@ -105,7 +105,6 @@ namespace Lazop.Api
                     }
                     foreach (Tuple<string, string, byte[]> f in request.Files)
                     {
-                        // A file given by path is read here, so a read failure also ends as an error body.
                         ByteArrayContent fc = new ByteArrayContent(f.Item3);
                         fc.Headers.TryAddWithoutValidation("Content-Disposition", "form-data; name=\"" + f.Item1 + "\"; filename=\"" + Path.GetFileName(f.Item2) + "\"");
                         fc.Headers.TryAddWithoutValidation("Content-Type", "application/octet-stream");
