@@ -536,10 +536,9 @@ namespace DownImg
                          
                     }
 
-                    DataTable dt = temprow.Table;
                     // Every row write is made under a lock on the owning DataTable, because the
                     // download threads update the same row concurrently.
-                    lock (dt)
+                    lock (temprow.Table)
                     {
                         // Only an empty description is filled, so text the user already edited is
                         // kept.
@@ -929,8 +928,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 upstatestr(temprow, string.Format("{0}/{1}, {2}/{3}/{4}, {5}/{6}", this.faniip[0], this.faniip[1], this.faniip[2], this.faniip[3], this.faniip[4], this.faniip[5], this.faniip[6]));
                 try
@@ -1024,8 +1022,7 @@ namespace DownImg
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
-                Bitmap bmp1 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                saveColorImg(bmp1, sampo12.index);
+                saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                 Interlocked.Increment(ref this.faniip[2]);
             }
             catch
@@ -1033,8 +1030,7 @@ namespace DownImg
                 Thread.Sleep(1500);
                 try
                 {
-                    Bitmap bmp2 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                    saveColorImg(bmp2, sampo12.index);
+                    saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                     Interlocked.Increment(ref this.faniip[2]);
                 }
                 catch
@@ -1042,8 +1038,7 @@ namespace DownImg
                     Thread.Sleep(1500);
                     try
                     {
-                        Bitmap bmp3 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                        saveColorImg(bmp3, sampo12.index);
+                        saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                         Interlocked.Increment(ref this.faniip[2]);
                     }
                     catch
@@ -1054,8 +1049,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 upstatestr(temprow, string.Format("{0}/{1}, {2}/{3}/{4}, {5}/{6}", this.faniip[0], this.faniip[1], this.faniip[2], this.faniip[3], this.faniip[4], this.faniip[5], this.faniip[6]));
                 try
@@ -1185,8 +1179,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 try
                 {
@@ -1266,8 +1259,7 @@ namespace DownImg
                     }
                 }
 
-                DataTable dt = temprow.Table;
-                lock (dt)
+                lock (temprow.Table)
                 {
                     try
                     {
@@ -1636,8 +1628,7 @@ namespace DownImg
         {
             if (productId != "")
             {
-                string offerjson = get1688offer(productId, MainWindow.my1688id, MainWindow.my1688key);
-                return offerjson;
+                return get1688offer(productId, MainWindow.my1688id, MainWindow.my1688key);
             }
             else
             {
@@ -1666,8 +1657,7 @@ namespace DownImg
                 myReq.Credentials = CredentialCache.DefaultCredentials;
                 myReq.Timeout = 8000;
                 WebResponse wr = myReq.GetResponse();
-                string content = new StreamReader(wr.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                return content;
+                return new StreamReader(wr.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             }
             catch
             {
