@@ -130,10 +130,9 @@ namespace DownImg
                     }
                     Thread.Sleep(100);
                 }
-                System.Data.DataTable table = cDRW.Table;
                 // The row is shared with the other group threads and with the table, so the status
                 // update is done under the table lock.
-                lock (table)
+                lock (cDRW.Table)
                 {
                     try
                     {
