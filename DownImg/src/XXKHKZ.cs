@@ -361,8 +361,8 @@ namespace DownImg
                                         // file name. Example: "红色款" becomes "红". Characters that
                                         // are not CJK, ASCII letters, digits or whitespace are
                                         // then dropped.
-                                        string index = kvp.Key.Replace("色", "").Replace("的", "").Replace("款", "").Replace("如图", "").Replace("图片", "").Replace("图", "").Trim();
-                                        string dd = Regex.Replace(index, "[^\\u4E00-\\u9FFFA-Za-z0-9\\s]+", "").Trim();
+                                        string colorName = kvp.Key.Replace("色", "").Replace("的", "").Replace("款", "").Replace("如图", "").Replace("图片", "").Replace("图", "").Trim();
+                                        string dd = Regex.Replace(colorName, "[^\\u4E00-\\u9FFFA-Za-z0-9\\s]+", "").Trim();
                                         tempskus1688[tempik, 2] = dd;
                                         // The file number here is one-based ("Bys01" for the first
                                         // colour). The renamed path in the matching loop below
@@ -1566,19 +1566,19 @@ namespace DownImg
         {
             if (tempskus1688 != null)
             {
-                JArray tempsizearr = new JArray();
+                JArray tempcolorarr = new JArray();
 
                 for (int hfyt = 0; hfyt < tempskus1688.GetLength(0); hfyt++)
                 {
                     JObject test_tempcor = new JObject();
-                    tempsizearr.Add(test_tempcor);
+                    tempcolorarr.Add(test_tempcor);
                     test_tempcor["chcolor"] = tempskus1688[hfyt, 2];
 
                     test_tempcor["encolor"] = tempskus1688[hfyt, 3];
 
                 }
 
-                return JsonConvert.SerializeObject(tempsizearr);
+                return JsonConvert.SerializeObject(tempcolorarr);
             }
             else
             {
