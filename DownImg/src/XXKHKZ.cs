@@ -361,8 +361,8 @@ namespace DownImg
                                         // file name. Example: "红色款" becomes "红". Characters that
                                         // are not CJK, ASCII letters, digits or whitespace are
                                         // then dropped.
-                                        string index = kvp.Key.Replace("色", "").Replace("的", "").Replace("款", "").Replace("如图", "").Replace("图片", "").Replace("图", "").Trim();
-                                        string dd = Regex.Replace(index, "[^\\u4E00-\\u9FFFA-Za-z0-9\\s]+", "").Trim();
+                                        string colorName = kvp.Key.Replace("色", "").Replace("的", "").Replace("款", "").Replace("如图", "").Replace("图片", "").Replace("图", "").Trim();
+                                        string dd = Regex.Replace(colorName, "[^\\u4E00-\\u9FFFA-Za-z0-9\\s]+", "").Trim();
                                         tempskus1688[tempik, 2] = dd;
                                         // The file number here is one-based ("Bys01" for the first
                                         // colour). The renamed path in the matching loop below
@@ -536,10 +536,9 @@ namespace DownImg
                          
                     }
 
-                    DataTable dt = temprow.Table;
                     // Every row write is made under a lock on the owning DataTable, because the
                     // download threads update the same row concurrently.
-                    lock (dt)
+                    lock (temprow.Table)
                     {
                         // Only an empty description is filled, so text the user already edited is
                         // kept.
@@ -929,8 +928,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 upstatestr(temprow, string.Format("{0}/{1}, {2}/{3}/{4}, {5}/{6}", this.faniip[0], this.faniip[1], this.faniip[2], this.faniip[3], this.faniip[4], this.faniip[5], this.faniip[6]));
                 try
@@ -1024,8 +1022,7 @@ namespace DownImg
             myWebClient.Headers.Add("User-Agent", "Chrome");
             try
             {
-                Bitmap bmp1 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                saveColorImg(bmp1, sampo12.index);
+                saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                 Interlocked.Increment(ref this.faniip[2]);
             }
             catch
@@ -1033,8 +1030,7 @@ namespace DownImg
                 Thread.Sleep(1500);
                 try
                 {
-                    Bitmap bmp2 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                    saveColorImg(bmp2, sampo12.index);
+                    saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                     Interlocked.Increment(ref this.faniip[2]);
                 }
                 catch
@@ -1042,8 +1038,7 @@ namespace DownImg
                     Thread.Sleep(1500);
                     try
                     {
-                        Bitmap bmp3 = new Bitmap(myWebClient.OpenRead(sampo12.webpath));
-                        saveColorImg(bmp3, sampo12.index);
+                        saveColorImg(new Bitmap(myWebClient.OpenRead(sampo12.webpath)), sampo12.index);
                         Interlocked.Increment(ref this.faniip[2]);
                     }
                     catch
@@ -1054,8 +1049,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 upstatestr(temprow, string.Format("{0}/{1}, {2}/{3}/{4}, {5}/{6}", this.faniip[0], this.faniip[1], this.faniip[2], this.faniip[3], this.faniip[4], this.faniip[5], this.faniip[6]));
                 try
@@ -1185,8 +1179,7 @@ namespace DownImg
             }
             myWebClient.Dispose();
 
-            DataTable dt = temprow.Table;
-            lock (dt)
+            lock (temprow.Table)
             {
                 try
                 {
@@ -1266,8 +1259,7 @@ namespace DownImg
                     }
                 }
 
-                DataTable dt = temprow.Table;
-                lock (dt)
+                lock (temprow.Table)
                 {
                     try
                     {
@@ -1574,19 +1566,19 @@ namespace DownImg
         {
             if (tempskus1688 != null)
             {
-                JArray tempsizearr = new JArray();
+                JArray tempcolorarr = new JArray();
 
                 for (int hfyt = 0; hfyt < tempskus1688.GetLength(0); hfyt++)
                 {
                     JObject test_tempcor = new JObject();
-                    tempsizearr.Add(test_tempcor);
+                    tempcolorarr.Add(test_tempcor);
                     test_tempcor["chcolor"] = tempskus1688[hfyt, 2];
 
                     test_tempcor["encolor"] = tempskus1688[hfyt, 3];
 
                 }
 
-                return JsonConvert.SerializeObject(tempsizearr);
+                return JsonConvert.SerializeObject(tempcolorarr);
             }
             else
             {
@@ -1636,8 +1628,7 @@ namespace DownImg
         {
             if (productId != "")
             {
-                string offerjson = get1688offer(productId, MainWindow.my1688id, MainWindow.my1688key);
-                return offerjson;
+                return get1688offer(productId, MainWindow.my1688id, MainWindow.my1688key);
             }
             else
             {
@@ -1666,8 +1657,7 @@ namespace DownImg
                 myReq.Credentials = CredentialCache.DefaultCredentials;
                 myReq.Timeout = 8000;
                 WebResponse wr = myReq.GetResponse();
-                string content = new StreamReader(wr.GetResponseStream(), Encoding.UTF8).ReadToEnd();
-                return content;
+                return new StreamReader(wr.GetResponseStream(), Encoding.UTF8).ReadToEnd();
             }
             catch
             {
