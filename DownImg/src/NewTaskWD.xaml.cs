@@ -626,13 +626,13 @@ namespace DownImg
                 if (mydr["pfromtype"].ToString() == "WISH")
                 {
                     if (MainWindow.downAllImg) Thread.Sleep(3100);
-                    else Thread.Sleep(Convert.ToInt32(900));
+                    else Thread.Sleep(900);
                 }
                 else
                 {
                     if (MainWindow.downImgWaitTime > 45) MainWindow.downImgWaitTime = 1;
-                    if (MainWindow.downAllImg) Thread.Sleep(Convert.ToInt32(3200 + 100 * MainWindow.downImgWaitTime));
-                    else Thread.Sleep(Convert.ToInt32(2600));
+                    if (MainWindow.downAllImg) Thread.Sleep(3200 + 100 * MainWindow.downImgWaitTime);
+                    else Thread.Sleep(2600);
                 }
             }
 
