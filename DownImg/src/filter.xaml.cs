@@ -112,19 +112,15 @@ namespace DownImg
             }
 
 
-            string strSE = "";
-            string strLS = "";
             string str = _str.Trim().ToLower();
 
 
             if (str.EndsWith("s"))
             {
-                strSE = str.Substring(0, str.Length - 1);
-                return strSE;
+                return str.Substring(0, str.Length - 1);
             }else
             {
-                strLS = str + "s";
-                return strLS;
+                return str + "s";
             }
            
 
