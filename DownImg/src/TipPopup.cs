@@ -48,8 +48,6 @@ namespace DownImg
         /// <param name="_objs"></param>
         public static void Show(FrameworkElement _ui, params object[] _objs)
         {
-            int i;
-
             #region 初始化目标弹窗（如果尚未初始化过）
             // The popup, panel and arrow are built once on first use and reused afterwards; later
             // calls only swap the target and content.
@@ -156,8 +154,7 @@ namespace DownImg
             // On targets wider than 300 the arrow shifts right by a quarter of the width, for
             // example 400 gives 100. Narrower or auto-sized targets keep the arrow at the left
             // edge.
-            i = _ui.Width > 300 ? (int)_ui.Width / 4 : 0;
-            myPath.Margin = new Thickness(i, 0, 0, 0);
+            myPath.Margin = new Thickness(_ui.Width > 300 ? (int)_ui.Width / 4 : 0, 0, 0, 0);
 
             // Closing and then reopening forces the popup to reposition against the new target
             // even when it is already open.
