@@ -192,7 +192,7 @@ namespace DownImg
                     }   
                 });
                 t.IsBackground = true;
-                t.Start((object)cimg);
+                t.Start(cimg);
             }
             
         }
