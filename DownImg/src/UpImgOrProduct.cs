@@ -78,9 +78,9 @@ namespace DownImg
                 {
                     // Entries with no leftimages, or an empty one, add nothing. The mainimage
                     // field is not read here.
-                    if (((JToken)wb)["leftimages"] != null && ((JToken)wb)["leftimages"].HasValues)
+                    if (wb["leftimages"] != null && wb["leftimages"].HasValues)
                     {
-                        foreach (JToken wbc in (JArray)((JToken)wb)["leftimages"])
+                        foreach (JToken wbc in (JArray)wb["leftimages"])
                         {
                             //2017-1-22 修复怼链接问题
                             string localimgfullname_aaa = ((string)wbc).Trim();
