@@ -126,11 +126,11 @@ namespace DownImg
                 Thread thread = new Thread(new ThreadStart(this.startManyDRupimgX));
                 thread.IsBackground = true;
                 thread.Start();
-                Brush brush = new SolidColorBrush(Color.FromRgb((byte)0, (byte)0, (byte)255));
+                Brush brush = new SolidColorBrush(Color.FromRgb(0, 0, 255));
                 this.TIPS.Foreground = brush;
             }
             else {
-                Brush brush = new SolidColorBrush(Color.FromRgb((byte)255, (byte)0, (byte)0));
+                Brush brush = new SolidColorBrush(Color.FromRgb(255, 0, 0));
                 this.TIPS.Foreground = brush;
             }
             this.TIPS.Content = _c;
