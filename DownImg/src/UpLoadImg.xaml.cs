@@ -252,9 +252,7 @@ namespace DownImg
                             x["pupedimg"] = string.Format("[{0}/{1}]", counter, arr.Length);
                         }
 
-                    string a2_y = string.Join(",", arr);
-
-                    x["pnewimgsurl"] = a2_y;
+                    x["pnewimgsurl"] = string.Join(",", arr);
                     //保存数据行
                      if (DBoprations.saveNewimgsurlToDBprolist(x) < 1) errRows++;
 
