@@ -227,9 +227,7 @@ namespace DownImg
             parameters.Add("api_key", ApiKey);
             parameters.Add("frob", _frob);
             // Only builds the sign-in URL for the user's browser; nothing is sent here.
-            string signed = authUrl + CalculateUri(parameters, true);
-         
-            return signed;
+            return authUrl + CalculateUri(parameters, true);
         }
 
         public string AuthGetToken(string _frob)
@@ -389,8 +387,7 @@ namespace DownImg
 
                     parameters.Add("api_sig", signature);
 
-                    string result = this.UploadData(stream, fileName, uploadUri, parameters);
-                    return result;
+                    return this.UploadData(stream, fileName, uploadUri, parameters);
                 }
         /// <summary>
         /// Submits a http multipart data request to the specified uri.
