@@ -535,7 +535,7 @@ namespace DownImg
 
         public static string sign(string urlPath, Dictionary<string, string> paramDic)
         {
-            byte[] bytes = Encoding.UTF8.GetBytes(((JObject)(UpIMG.jAeKeys))["TBappsecret"].ToString());// appsecret 
+            byte[] bytes = Encoding.UTF8.GetBytes(UpIMG.jAeKeys["TBappsecret"].ToString());// appsecret 
             List<string> paramValuesSort = new List<string>();
             foreach (KeyValuePair<string, string> item in paramDic)
             {
