@@ -197,8 +197,7 @@ namespace DownImg
         }
         public static bool refresh1688TokenToNet(string _refreshcode)
         {
-            string refreshcode = _refreshcode;
-            string apiurl = "https://gw.open.1688.com/openapi/param2/1/system.oauth2/getToken/" + MainWindow.my1688id + "?grant_type=refresh_token&client_id=" + MainWindow.my1688id + "&client_secret=" + MainWindow.my1688key + "&refresh_token=" + refreshcode;
+            string apiurl = "https://gw.open.1688.com/openapi/param2/1/system.oauth2/getToken/" + MainWindow.my1688id + "?grant_type=refresh_token&client_id=" + MainWindow.my1688id + "&client_secret=" + MainWindow.my1688key + "&refresh_token=" + _refreshcode;
             try
             {
                 HttpWebRequest request = (HttpWebRequest)System.Net.WebRequest.Create(apiurl);
@@ -210,7 +209,7 @@ namespace DownImg
                 string jsonretoken = new StreamReader(response.GetResponseStream(), System.Text.Encoding.UTF8).ReadToEnd();
                 JObject jbackdata = (JObject)JsonConvert.DeserializeObject(jsonretoken);
                 string p_access_token = jbackdata["access_token"].ToString();
-                if (save1688MyLongTokenToNet(refreshcode, p_access_token))
+                if (save1688MyLongTokenToNet(_refreshcode, p_access_token))
                 {
                     MainWindow.user1688AccessToken = p_access_token;
                     return true;
@@ -563,9 +562,7 @@ namespace DownImg
             sPara.Add("redirect_uri", redirecturix);
             sPara.Add("state", "ASCYY");
             string signx = sign1688("", sPara, _jkeys["appseceret"].ToString());
-            string flink = "http://authhz.alibaba.com/auth/authorize.htm?client_id=" + appkeyx + "&site=aliexpress&redirect_uri=" + redirecturix + "&state=ASCYY&_aop_signature=" + signx;
-
-            return flink;
+            return "http://authhz.alibaba.com/auth/authorize.htm?client_id=" + appkeyx + "&site=aliexpress&redirect_uri=" + redirecturix + "&state=ASCYY&_aop_signature=" + signx;
         }
 
         public JObject AEgetToken(JObject _jkeys)
@@ -598,8 +595,7 @@ namespace DownImg
 
         public JObject AEgetReToken(JObject _jkeys)
         {
-            JObject _tData = _jkeys;
-            string url = "https://gw.api.alibaba.com/openapi/param2/1/system.oauth2/getToken/" + _tData["appkey"].ToString();
+            string url = "https://gw.api.alibaba.com/openapi/param2/1/system.oauth2/getToken/" + _jkeys["appkey"].ToString();
             string userAgnet = "Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.2; SV1; .NET CLR 1.1.4322; .NET CLR 2.0.50727)";
 
             HttpWebRequest request = null;
@@ -612,8 +608,8 @@ namespace DownImg
             request.UserAgent = userAgnet;
             request.Timeout = 30000;
             byte[] uploadData;
-            uploadData = Encoding.GetEncoding("gb2312").GetBytes("grant_type=refresh_token&client_id=" + _tData["appkey"].ToString() + "&client_secret=" + _tData["appseceret"].ToString()
-              + "&refresh_token=" + _tData["refreshtoken"].ToString());
+            uploadData = Encoding.GetEncoding("gb2312").GetBytes("grant_type=refresh_token&client_id=" + _jkeys["appkey"].ToString() + "&client_secret=" + _jkeys["appseceret"].ToString()
+              + "&refresh_token=" + _jkeys["refreshtoken"].ToString());
 
             using (Stream _Stream = request.GetRequestStream())
             {
