@@ -142,8 +142,7 @@ namespace DownImg
                 string _oldParentPath = string.IsNullOrEmpty(_parentPath) ? _curName : _parentPath + " >> " + _curName;
                 for (int i = 0; i < _children.Count; i++)
                 {
-                    JToken _one = _children[i];
-                    createCategoryQueryList(_one, _oldParentPath);
+                    createCategoryQueryList(_children[i], _oldParentPath);
                 }
             }
             else
@@ -275,9 +274,7 @@ namespace DownImg
                 fs2.Close();
                 if (line2.Length > 0)
                 {
-                    JObject ss = (JObject)(JsonConvert.DeserializeObject(line2));
-
-                    return ss;
+                    return (JObject)JsonConvert.DeserializeObject(line2);
                 }
                 else
                 {
