@@ -48,8 +48,8 @@ namespace DownImg
 
         private void Okbt_Click(object sender, RoutedEventArgs e)
         {
-            Popup _ppp = GetTemplateChild("PART_Popwd") as Popup;
-            _ppp.IsOpen = true;
+            Popup _popup = GetTemplateChild("PART_Popwd") as Popup;
+            _popup.IsOpen = true;
         }
 
         /// <summary>
