@@ -34,8 +34,7 @@ namespace DownImg
             try
             {
                 SQLiteCommand mycmd1 = SQLiteHelper.CreateCommand(strSQL);
-                DataSet ds = SQLiteHelper.ExecuteDataSet(mycmd1);
-                return ds;
+                return SQLiteHelper.ExecuteDataSet(mycmd1);
             }
             catch { return null; }
         }
@@ -124,8 +123,7 @@ namespace DownImg
             string strSQL = "INSERT INTO prolist (" + strcol.Trim(',') + ") VALUES (" + strval.Trim(',') + ")";
            try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strSQL);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -158,8 +156,7 @@ namespace DownImg
             string strSQL = "INSERT INTO prolist (" + strCol.Trim(',') + ") VALUES (" + strVal.Trim(',') + ")";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strSQL);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strSQL);
             }
             catch
             {
@@ -196,8 +193,7 @@ namespace DownImg
             upStr = "UPDATE prolist SET " + upStr.Trim(',') + "  WHERE number = '" + _myRow["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(upStr);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(upStr);
             }
             catch
             {
@@ -229,8 +225,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET " + strCol.Trim(',') + "  WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -250,8 +245,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pUPC='1'  WHERE number = '" + SqlText(_number) + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -271,8 +265,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pnewtitle='" + _myRowView["pnewtitle"].ToString().Replace("'", "''") + "', pnewtitleX='" + _myRowView["pnewtitleX"].ToString().Replace("'", "''") + "', lazadaskuy='" + _myRowView["lazadaskuy"].ToString().Replace("'", "''") + "', lazadafujiaskucount='" + _myRowView["lazadafujiaskucount"].ToString().Replace("'", "''") + "' WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -291,8 +284,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET lazadadescription='" + _myRowView["lazadadescription"].ToString().Replace("'", "''")  + "'  WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -311,8 +303,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pimgurl='" + _myRowView["pimgurl"].ToString().Replace("'", "''") + "'  WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -333,8 +324,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pstate='" + _myRowView["pstate"].ToString().Replace("'", "''") + "'  WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -355,8 +345,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET lazadaskuimages='" + _myRowView["lazadaskuimages"].ToString().Replace("'", "''") + "', pnewimgsurl='" + _myRowView["pnewimgsurl"].ToString().Replace("'", "''") + "', pimgurl='" + _myRowView["pimgurl"].ToString().Replace("'", "''") + "', pstate='" + _myRowView["pstate"].ToString().Replace("'", "''")+"',pupedimg='"+ _myRowView["pupedimg"].ToString().Replace("'", "''") + "' WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -375,8 +364,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pcolors='" + _myRowView["pcolors"].ToString().Replace("'", "''") + "', pfanyidcolors='" + _myRowView["pfanyidcolors"].ToString().Replace("'", "''") + "',psizes='" + _myRowView["psizes"].ToString().Replace("'", "''") + "' WHERE number = '" + _myRowView["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -408,8 +396,7 @@ namespace DownImg
                 // The row's pnewtitle, pdescription and ptags map to dtitle, ddscription and dtags
                 // respectively.
                 strCol = "INSERT INTO dscmodel (dname, dtitle,ddscription,dtags ) VALUES ('" + SqlText(_dname.Trim()) + "','" + _myDRow["pnewtitle"].ToString().Replace("'", "''") + "','" + _myDRow["pdescription"].ToString().Replace("'", "''") + "','" + _myDRow["ptags"].ToString().Replace("'", "''") + "')";
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -500,8 +487,7 @@ namespace DownImg
             {
                 // Returns the number of rows deleted, which is 0 when the name does not exist.
                 string strCol = "DELETE  FROM dscmodel WHERE dname = '" + SqlText(_name.Trim()) + "'";
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -520,8 +506,7 @@ namespace DownImg
             strCol = "UPDATE Jgongshi SET jlastHuohao='" + _myJjmodRow["jlastHuohao"].ToString().Replace("'", "''") + "'  WHERE jname = '" + _myJjmodRow["jname"].ToString().Replace("'", "''") + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -542,8 +527,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pcancsv ='" + _myCopyedRow["pcancsv"].ToString().Replace("'", "''") + "',pstatetype='" + _myCopyedRow["pstatetype"].ToString().Replace("'", "''") + "',lazadazhusku='" + _myCopyedRow["lazadazhusku"].ToString().Replace("'", "''") + "',pstate='" + _myCopyedRow["pstate"].ToString().Replace("'", "''") + "'  WHERE number = '" + _myCopyedRow["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -562,8 +546,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET pnewtitle ='" + _myCopyedRow["pnewtitle"].ToString().Replace("'", "''") + "',pnewtitleX ='" + _myCopyedRow["pnewtitleX"].ToString().Replace("'", "''") + "',ptags = '" + _myCopyedRow["ptags"].ToString().Replace("'", "''") + "',precmtags='" + _myCopyedRow["precmtags"].ToString().Replace("'", "''") + "'  WHERE number = '" + _myCopyedRow["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
@@ -582,8 +565,7 @@ namespace DownImg
             strCol = "UPDATE prolist SET precmtags='" + _myCopyedRow["precmtags"].ToString().Replace("'", "''")  + "'  WHERE number = '" + _myCopyedRow["number"].ToString() + "'";
             try
             {
-                int i = SQLiteHelper.ExecuteNonQuery(strCol);
-                return i;
+                return SQLiteHelper.ExecuteNonQuery(strCol);
             }
             catch
             {
