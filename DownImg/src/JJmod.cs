@@ -41,9 +41,7 @@ namespace DownImg
         public static DataSet jmfilldata()
         {
             string strSQL = "select * from Jgongshi";
-            DataSet _dsTemp = SQLiteHelper.ExecuteDataSet(SQLiteHelper.CreateCommand(strSQL, new SQLiteParameter[0]));
-
-            return _dsTemp;
+            return SQLiteHelper.ExecuteDataSet(SQLiteHelper.CreateCommand(strSQL, new SQLiteParameter[0]));
         }
 
         /// <summary>
