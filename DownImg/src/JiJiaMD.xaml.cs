@@ -340,7 +340,7 @@ namespace DownImg
                 tbNewxyfgs.Text = yungfeiGongshi.Text;
             }
             // The shipping editor opens below the formula box it edits.
-            Pop_setGjyunfeigs.PlacementTarget =(TextBox)yungfeiGongshi;
+            Pop_setGjyunfeigs.PlacementTarget =yungfeiGongshi;
             Pop_setGjyunfeigs.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
             Pop_setGjyunfeigs.IsOpen = true;
         }
@@ -673,7 +673,7 @@ namespace DownImg
                     Brush coler = new SolidColorBrush(Color.FromRgb(255, 0, 0));
                     jiageGongshi.BorderBrush = coler;
                     explainText.Text = "公式中有错误 ，请重新编辑";
-                    Pop_explain.PlacementTarget = (TextBox)jiageGongshi;
+                    Pop_explain.PlacementTarget = jiageGongshi;
                     Pop_explain.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
                     Pop_explain.IsOpen = true;
                 }
