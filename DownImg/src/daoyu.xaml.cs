@@ -72,14 +72,14 @@ namespace DownImg
             if (!System.IO.File.Exists(newdbPath)) return;
 
             string sfullPath = System.AppDomain.CurrentDomain.BaseDirectory;
-            string constr = sfullPath + "data\\prodata.db";
+            string defaultDbPath = sfullPath + "data\\prodata.db";
 
             // Picking the built-in database does no rewrite. It just switches back to it and
             // forgets the saved path.
-            if (newdbPath == constr)
+            if (newdbPath == defaultDbPath)
             {
                 this.label1.Content = "导入完成";
-                SQLiteHelper.changeConnectionStringStrTo(constr);
+                SQLiteHelper.changeConnectionStringStrTo(defaultDbPath);
                 if (MainWindow.Ctasks != null)
                 {
                     MainWindow.Ctasks.filldata(0);
@@ -141,8 +141,8 @@ namespace DownImg
                             // chosen database, so the file name survives. Example: "E:\old\a.jpg"
                             // next to "F:\new\prodata.db" becomes "F:\new\a.jpg". Replace also
                             // hits any repeat of the old folder text later in the path.
-                            string dbfullPath = Directory.GetParent(imgStr).ToString();
-                            _drow["plocalimgpath"] = imgStr.Replace(dbfullPath, xnewPath);
+                            string imgFolder = Directory.GetParent(imgStr).ToString();
+                            _drow["plocalimgpath"] = imgStr.Replace(imgFolder, xnewPath);
                             strsql = "UPDATE prolist SET plocalimgpath='" + sqlText(_drow["plocalimgpath"]) + "', pZUPC='" + sqlText(_drow["pZUPC"]) + "',pusername='" + sqlText(_drow["pusername"]) + "',pjisangongshi='" + sqlText(_drow["pjisangongshi"]) + "'  WHERE number = '" + sqlText(_drow["number"]) + "'";
                             // This runs on a worker thread, so the progress display has to be
                             // marshalled to the window's dispatcher.
